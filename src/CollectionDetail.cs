@@ -46,7 +46,7 @@ public class CollectionDetail : MonoBehaviour {
 
 
     private OpenCardDetail cardDetailCanvas;
-    private CardCollectionsPanelManager cardCollectionManager;
+    private CardCollectionsManager cardCollectionManager;
     private ScrollRect parentScrollRect;
     public int childrenCount;
     public int collIndex;
@@ -73,7 +73,7 @@ public class CollectionDetail : MonoBehaviour {
                 subMenuPositions.Add(subMenuPanel.transform.GetChild(i).transform);
             }
         }
-        cardCollectionManager = GameObject.Find("Script").GetComponent<CardCollectionsPanelManager>();
+        cardCollectionManager = GameObject.Find("Script").GetComponent<CardCollectionsManager>();
         cardDetailCanvas = GameObject.Find("Script").GetComponent<OpenCardDetail>();
         // The lookup starts from the parent, so the ScrollRect found is the one that holds the
         // rows.

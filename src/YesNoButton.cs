@@ -60,6 +60,17 @@ public class YesNoButton : MonoBehaviour {
         
     }
 
+    /// <summary>
+    /// Called once a purchase result is handled: hides the loading overlay Yes left on, then
+    /// clears and hides the dialog as No does, so the next CreateButton can reuse it.
+    /// </summary>
+    public void DestroyObj()
+    {
+        if (loadScreen)
+            loadScreen.gameObject.SetActive(false);
+        OnButtonPressNo();
+    }
+
     public void CreateButton(string message, UnityEngine.Events.UnityAction action)
     {
         gameObject.SetActive(true);

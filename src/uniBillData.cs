@@ -54,7 +54,7 @@ public class uniBillData : MonoBehaviour {
 				GameObject.Find ("TopBar_Canvas").GetComponent<TopBar_Canvas>().InitMessage("ITUNES WAS UNABLE TO VERIFY THIS PURCHASE", false);
 			
 			if(Application.loadedLevelName == Values.scenes[Values.scn_homeScreen]) {
-				YesNoWindow window = FindObjectOfType(typeof(YesNoWindow)) as YesNoWindow;
+				YesNoButton window = FindObjectOfType(typeof(YesNoButton)) as YesNoButton;
 				if(window != null) window.DestroyObj();
 			}
 		}
@@ -67,7 +67,7 @@ public class uniBillData : MonoBehaviour {
 				GameObject.Find ("TopBar_Canvas").GetComponent<TopBar_Canvas>().InitMessage("AMAZON WAS UNABLE TO VERIFY THIS PURCHASE", false);
 			
 			if(Application.loadedLevelName == Values.scenes[Values.scn_homeScreen]) {
-				YesNoWindow window = FindObjectOfType(typeof(YesNoWindow)) as YesNoWindow;
+				YesNoButton window = FindObjectOfType(typeof(YesNoButton)) as YesNoButton;
 				if(window != null) window.DestroyObj();
 			}
 		}
@@ -80,7 +80,7 @@ public class uniBillData : MonoBehaviour {
 				GameObject.Find ("TopBar_Canvas").GetComponent<TopBar_Canvas>().InitMessage("GOOGLE WAS UNABLE TO VERIFY THIS PURCHASE", false);
 			
 			if(Application.loadedLevelName == Values.scenes[Values.scn_homeScreen]) {
-				YesNoWindow window = FindObjectOfType(typeof(YesNoWindow)) as YesNoWindow;
+				YesNoButton window = FindObjectOfType(typeof(YesNoButton)) as YesNoButton;
 				if(window != null) window.DestroyObj();
 			}
 		}
@@ -98,7 +98,7 @@ public class uniBillData : MonoBehaviour {
 		
 		Unibiller.onPurchaseCompleteEvent += delegate(PurchaseEvent e) {
 			if(Application.loadedLevelName == Values.scenes[Values.scn_homeScreen]) {
-				YesNoWindow window = FindObjectOfType(typeof(YesNoWindow)) as YesNoWindow;
+				YesNoButton window = FindObjectOfType(typeof(YesNoButton)) as YesNoButton;
 				if(window != null) window.DestroyObj();
 			}
 			
@@ -207,7 +207,7 @@ public class uniBillData : MonoBehaviour {
 		
 		Unibiller.onPurchaseFailed += delegate(PurchaseFailedEvent e) {
 			if(Application.loadedLevelName == Values.scenes[Values.scn_homeScreen]) {
-				YesNoWindow window = FindObjectOfType(typeof(YesNoWindow)) as YesNoWindow;
+				YesNoButton window = FindObjectOfType(typeof(YesNoButton)) as YesNoButton;
 				if(window != null) window.DestroyObj();
 			}
 			
@@ -433,7 +433,7 @@ public class uniBillData : MonoBehaviour {
 
 	public void TestPurchaseSpecialPack(StoreData specialCardPack) {
 		if(Application.loadedLevelName == Values.scenes[Values.scn_homeScreen]) {
-			YesNoWindow window = FindObjectOfType(typeof(YesNoWindow)) as YesNoWindow;
+			YesNoButton window = FindObjectOfType(typeof(YesNoButton)) as YesNoButton;
 			
 			if(window != null) window.DestroyObj();
 		}

@@ -1,0 +1,5 @@
+public enum CollectionState {
+	LOCKED,
+	AVAILABLE,
+	CLAIMED
+}

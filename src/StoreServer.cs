@@ -1,0 +1,102 @@
+using UnityEngine;
+using System;
+using System.Collections.Generic;
+using Parse;
+
+/// <summary>
+/// The store's packs (the "store" records on the server), the purchase history, and the cards a
+/// bought card pack gives.
+/// </summary>
+public class StoreServer {
+	public List<StoreData> storeData = new List<StoreData>();
+	public List<string> cardPackRewardIds = new List<string>();
+	public bool hasCardPackRewards;
+
+	// cards in a pack that does not list its cards
+	const int randomPackSize = 3;
+
+	public void LoadStoreData(IEnumerable<ParseObject> packs){
+		storeData.Clear();
+		foreach(ParseObject p in packs){
+			StoreData d = new StoreData();
+			d.objectId = p.ObjectId;
+			d.type = d.storeType = (storePackType)Enum.Parse(typeof(storePackType), ServerData.GetField(p, "type", "generic"));
+			d.packId = ServerData.GetField(p, "packId", string.Empty);
+			d.packName = ServerData.GetField(p, "packName", string.Empty);
+			d.packDesc = ServerData.GetField(p, "packDesc", string.Empty);
+			d.platform = ServerData.GetField(p, "platform", 0);
+			d.moneyType = ServerData.GetField(p, "moneyType", "USD");
+			d.priceType = (storePriceTypes)Enum.Parse(typeof(storePriceTypes), ServerData.GetField(p, "priceType", "realMoney"));
+			d.price = ServerData.GetField(p, "price", 0f);
+			d.onSale = ServerData.GetField(p, "onSale", false);
+			d.salePrice = ServerData.GetField(p, "salePrice", 0f);
+			d.saleTime = ServerData.GetField(p, "saleTime", DateTime.MinValue);
+			d.saleDesc = ServerData.GetField(p, "saleDesc", string.Empty);
+			d.saleItemValue = ServerData.GetField(p, "saleItemValue", 0);
+			d.itemValue = ServerData.GetField(p, "itemValue", 0);
+			d.isFeatured = ServerData.GetField(p, "isFeatured", false);
+			d.commonPowerUps = ServerData.GetField(p, "commonPowerUps", 0);
+			d.elitePowerUps = ServerData.GetField(p, "elitePowerUps", 0);
+			d.locksInCardPack = ServerData.GetField(p, "locksInCardPack", 0);
+			d.cardIds = ServerData.GetField(p, "cardIds", new List<string>());
+			d.bundleName = ServerData.GetField(p, "bundleName", d.packName);
+			d.imgName = ServerData.GetField(p, "imgName", string.Empty);
+			if(d.imgName != string.Empty)
+				d.imgUri = new Uri(ServerData.imageBaseUrl + d.imgName);
+			d.bonusText = ServerData.GetField(p, "bonusText", string.Empty);
+			d.extraCardPackId = ServerData.GetField(p, "extraCardPackId", string.Empty);
+			d.bestValue = ServerData.GetField(p, "bestValue", false);
+			storeData.Add(d);
+		}
+	}
+
+	/// <summary>
+	/// Records a store event for the player: purchased is true when the store took the payment.
+	/// </summary>
+	public void SavePurchaseHistory(bool purchased, string packId, string description, string error, string receipt){
+		ParseObject record = new ParseObject("purchaseHistory");
+		record["playerId"] = ParseObject.CreateWithoutData("player", ServerData.Instance.my_player.playerObjectId);
+		record["purchased"] = purchased;
+		record["packId"] = packId;
+		record["description"] = description;
+		record["error"] = error;
+		record["receipt"] = receipt;
+		record.SaveAsync().ContinueWith(t => sUtil.isNotParseError(t));
+	}
+
+	/// <summary>
+	/// Asks the server for the cards of the pack (packId or objectId); when it cannot answer they are
+	/// drawn here: the pack's own cards, or random cards by rarity. Sets hasCardPackRewards when
+	/// cardPackRewardIds is ready.
+	/// </summary>
+	public void GetCardPackRewards(string packId, string playerId){
+		hasCardPackRewards = false;
+		Dictionary<string, object> parameters = new Dictionary<string, object>();
+		parameters.Add("packId", packId);
+		parameters.Add("playerId", playerId);
+		ParseCloud.CallFunctionAsync<IList<string>>("getCardPackRewards", parameters).ContinueWith(t => {
+			if(sUtil.isNotParseError(t))
+				cardPackRewardIds = new List<string>(t.Result);
+			else
+				cardPackRewardIds = DrawCardPackRewards(storeData.Find(d => d.packId == packId || d.objectId == packId));
+			hasCardPackRewards = true;
+		});
+	}
+
+	List<string> DrawCardPackRewards(StoreData pack){
+		if(pack != null && pack.cardIds.Count > 0)
+			return new List<string>(pack.cardIds);
+		List<CardMeta> metas = new List<CardMeta>(ServerData.Instance.cardsMetaList.Values);
+		List<string> ids = new List<string>();
+		for(int i = 0; i < randomPackSize; i++){
+			// 70% common, 25% rarity 2, 5% rarity 3
+			int roll = UnityEngine.Random.Range(0, 100);
+			int rarity = roll < 70 ? 1 : (roll < 95 ? 2 : 3);
+			List<CardMeta> pool = metas.FindAll(m => m.rarity == rarity);
+			if(pool.Count == 0)
+				pool = metas;
+			ids.Add(pool[UnityEngine.Random.Range(0, pool.Count)].objectID);
+		}
+		return ids;
+	}
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Kind of battle message (battleMessage.type).
+/// </summary>
+public enum battleMsgType {
+	wonAgainstUser
+}

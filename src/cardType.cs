@@ -1,0 +1,7 @@
+/// <summary>
+/// Kind of card (CardMeta.type).
+/// </summary>
+public enum cardType {
+	character,
+	artifact
+}

@@ -1,1 +1,0 @@
-// temporary; removed once the engine stand-in lands
