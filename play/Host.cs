@@ -25,7 +25,7 @@ namespace Play
 	{
 		public const string FirstScene = "avatar";
 		readonly TextWriter output;
-		readonly Dictionary<string, MethodInfo> scenes = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
+		readonly Dictionary<string, MethodInfo> scenes = new Dictionary<string, MethodInfo>();
 		string pendingScene;
 
 		public Host(TextWriter output)
@@ -46,6 +46,7 @@ namespace Play
 			EngineHost.Seed(seed);
 			EngineHost.Log = s => output.WriteLine(s);
 			EngineHost.SceneLoadRequested = name => pendingScene = name;
+			ExitGames.Client.Photon.Chat.ChatServer.Reset();
 			if (dataFile != null) ParseStore.Load(dataFile);
 			else ParseStore.Reset();
 			// the game's start-up: the server session loads the metadata and the player
@@ -122,6 +123,7 @@ namespace Play
 		public void Press(string name)
 		{
 			var button = Active(name).GetComponent<Button>();
+			if (!button.enabled || !button.interactable) throw new ArgumentException(name + " is not interactable");
 			EngineHost.Run(() => button.onClick.Invoke());
 			Frames(1);
 		}

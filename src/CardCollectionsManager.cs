@@ -43,6 +43,8 @@ public class CardCollectionsManager : MonoBehaviour {
 			claimedIds.Add(record.collectionId);
 		}
 
+		// the rows are filled with the list hidden; showing it enables them, which starts the countdowns
+		collectionPanel.gameObject.SetActive(false);
 		foreach(CollectionsMeta collection in ServerData.Instance.collectionsList)
 		{
 			CollectionState state = CollectionState.AVAILABLE;
@@ -64,6 +66,7 @@ public class CardCollectionsManager : MonoBehaviour {
 			PlayerCollectionData claim = new PlayerCollectionData();
 			row.claimButton.onClick.AddListener(() => ClaimCollection(row, claim));
 		}
+		collectionPanel.gameObject.SetActive(true);
 	}
 
 	void ClaimCollection(CollectionDetail row, PlayerCollectionData claim) {

@@ -299,7 +299,7 @@ public class ChatManager : UnityEngine.MonoBehaviour
                             {
                                 yield return null;
                             }
-                            UnityEngine.Debug.Log((object)ServerData.Instance.globalChatHistory.Count);
+                            UnityEngine.Debug.Log((object)ServerData.Instance.season1ChatHistory.Count);
                         }
                     }
                 }

@@ -37,11 +37,12 @@ public class ItemScript : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Sends the symbol falling to the given row of its column; dropping stays true until it is
-	/// there.
+	/// Sends the symbol falling to the given row of its column, which becomes its j; dropping stays
+	/// true until it is there.
 	/// </summary>
 	public void UpdatePositionTo(int row)
 	{
+		j = row;
 		target = new Vector3(transform.position.x, Match3Mode.startPosVec.y - row * Match3Mode.cellHeight, transform.position.z);
 		dropping = true;
 	}

@@ -7,6 +7,7 @@ public class TwitterSNS
 	static readonly TwitterSNS instance = new TwitterSNS();
 
 	public readonly List<string> Calls = new List<string>();
+	public readonly List<byte[]> Images = new List<byte[]>();
 
 	public static TwitterSNS Instance()
 	{
@@ -17,6 +18,7 @@ public class TwitterSNS
 	{
 		string call = "PostImage " + image.Length + " bytes: " + message;
 		Calls.Add(call);
+		Images.Add(image);
 		Debug.Log("TwitterSNS." + call);
 	}
 

@@ -8,6 +8,8 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
 using Unibill;
 using UnityEngine;
 
@@ -55,6 +57,14 @@ public static class Unibiller
 	public static PurchasableItem[] AllPurchasableItems { get; private set; } = new PurchasableItem[0];
 	public static UnibillError[] Errors { get; private set; } = new UnibillError[0];
 
+	// Host side: a new run of the game starts with no listeners from the last one.
+	public static void Reset()
+	{
+		onBillerReady = null;
+		onPurchaseCompleteEvent = null;
+		onPurchaseFailed = null;
+	}
+
 	public static void Initialise()
 	{
 		var items = new List<PurchasableItem>();
@@ -84,6 +94,12 @@ public static class Unibiller
 	public static void initiatePurchase(PurchasableItem item, string developerPayload = "")
 	{
 		Debug.Log("Unibiller.initiatePurchase " + item.Id);
+		// The store answers once its own purchase screen closes: after the caller returns, on the main loop.
+		Task.Factory.StartNew(() => Answer(item, developerPayload), CancellationToken.None, TaskCreationOptions.None, TaskScheduler.Current);
+	}
+
+	static void Answer(PurchasableItem item, string developerPayload)
+	{
 		if (!TestPurchasesSucceed) {
 			if (onPurchaseFailed != null) onPurchaseFailed(new PurchaseFailedEvent(PurchaseFailureReason.USER_CANCELLED));
 			return;

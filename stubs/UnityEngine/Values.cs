@@ -20,7 +20,7 @@ namespace UnityEngine
 
 		public static Vector2 MoveTowards(Vector2 current, Vector2 target, float maxDistanceDelta)
 		{
-			return MoveTowards((Vector3)current, (Vector3)target, maxDistanceDelta);
+			return Vector3.MoveTowards((Vector3)current, (Vector3)target, maxDistanceDelta);
 		}
 
 		public static Vector2 Scale(Vector2 a, Vector2 b)

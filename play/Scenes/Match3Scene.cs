@@ -1,0 +1,194 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Play
+{
+	/// <summary>The match-3 battle: the 6x6 board, the user's card against two opponents, the tutorial's
+	/// message box and arrows, the reward window, the power-up menu and the prefabs Match3Mode loads.</summary>
+	[Scene("match3", "Match3")]
+	public static class Match3Scene
+	{
+		public static void Build(Host host)
+		{
+			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_match3]);
+			Make.Camera();
+			Prefabs();
+			// kept from the earlier scenes of the game
+			if (GameObject.Find("musicObj") == null) { var mo = Make.Obj("musicObj"); mo.AddComponent<AudioSource>(); mo.AddComponent<GameMusic>(); }
+			if (GameObject.Find("soundObj") == null) { var so = Make.Obj("soundObj"); so.AddComponent<AudioSource>(); so.AddComponent<GameSound>(); Object.DontDestroyOnLoad(so); }
+
+			var m3 = Make.Add<Match3Mode>("Match3Mode");
+			m3.startPos = Make.Obj("startPos", null, -2.25f, 2.25f);
+			m3.boardBG = Make.Obj("boardBG");
+			m3.userCard = Card(Make.Obj("userCard", null, -4.5f, 0));
+			m3.enemyCardSample = new[] { Make.Obj("enemySlot1", null, 6, 2), Make.Obj("enemySlot2", null, 6, -2) };
+			m3.enemyNumText = Make.Text("enemyNum", null);
+			m3.youWin = Hidden("youWin");
+			m3.youLose = Hidden("youLose");
+			m3.instructionText = Make.TextMesh("instruction", null, 0, 3.2f);
+			m3.instructionText.gameObject.AddComponent<Renderer>();
+			m3.noAvatar = Make.TextMesh("noAvatar", null);
+			m3.noAvatar.gameObject.SetActive(false);
+			m3.comboTextFade = Make.Add<ComboTextFade>("comboText", null, 0, 0.5f);
+			m3.comboTextFade.gameObject.AddComponent<TextMesh>();
+			m3.backDrop = Make.Obj("backDrop");
+			m3.backDrop.SetActive(false);
+			m3.powerUpHintDialog = Make.Obj("powerUpHint");
+			m3.powerUpHintDialog.SetActive(false);
+			m3.powerUpBG = Make.Obj("powerUpBG");
+			Make.Add<Image>("bg", m3.powerUpBG);
+
+			// tutorial
+			m3.genericMessage = Message("genericMessage", 0, 3.6f);
+			m3.yourHealthBG = Make.Add<SpriteRenderer>("yourHealthBG").gameObject;
+			Make.Add<SpriteRenderer>("label", m3.yourHealthBG);
+			m3.yourHealthBG.SetActive(false);
+			m3.opponentHealthBG = Make.Obj("opponentHealthBG");
+			m3.opponentHealthBG.SetActive(false);
+			m3.arrow = Make.Add<SpriteRenderer>("arrow").gameObject;
+			m3.arrow.SetActive(false);
+			m3.familyArrow = Make.Add<SpriteRenderer>("familyArrow").gameObject;
+			m3.familyArrow.SetActive(false);
+
+			m3.rewardWindow = RewardWindow();
+			var levelUp = Make.Add<LevelUp>("levelUp");
+			levelUp.glare = Make.Add<SpriteRenderer>("glare", levelUp.gameObject);
+			levelUp.levelText = Make.TextMesh("levelText", levelUp.gameObject);
+
+			// the power-up menu as far as Match3Mode uses it (its button bar)
+			var menu = Make.Add<PowerUpMenu>("PowerUpMenu");
+			menu.match3 = m3;
+			menu.backDrop = m3.backDrop;
+			m3.powerUpButton = Make.Button("powerUpButton", menu.gameObject, menu.OpenPowerUp);
+		}
+
+		static void Prefabs()
+		{
+			Make.Prefab("Prefabs/matchObj", o =>
+			{
+				o.AddComponent<SpriteRenderer>();
+				o.AddComponent<BoxCollider>();
+				o.AddComponent<ItemScript>();
+				o.AddComponent<CellName>();
+				o.transform.localScale = new Vector3(.9f, .9f, 1);
+			});
+			Make.Prefab("Prefabs/cardObj", o => Card(o));
+			Make.Prefab("Prefabs/artifactCardObj", o => o.AddComponent<SpriteRenderer>().gameObject.AddComponent<CardObj>());
+			Make.Prefab("Prefabs/hitAmount", o => { o.AddComponent<TextMesh>(); o.AddComponent<HitRising>(); });
+			foreach (var p in new[] { "explosion", "particleHealth", "particleDeath", "ParticleSmokeReward" })
+				Make.Prefab("Prefabs/" + p, o => Particles(o));
+			foreach (var p in new[] { "trailEffect", "trailEffectEnemy" })
+				Make.Prefab("Prefabs/" + p, o => { o.AddComponent<TrailRenderer>(); o.AddComponent<ArcShot>(); });
+			Make.Prefab("Prefabs/matchEffect", o => { o.AddComponent<SpriteRenderer>(); o.AddComponent<TrailRenderer>(); o.AddComponent<SymbolParticles>(); });
+			Make.Prefab("Prefabs/Utilities/2BtnGenericMessage", o => Message(o, 0));
+			Make.Prefab("Prefabs/StartingPointForCardSpread", o => { o.AddComponent<TextMesh>(); o.AddComponent<CardSpread>(); });
+			Make.Prefab("Prefabs/TopBar/TopBar_Canvas", o =>
+			{
+				var bar = o.AddComponent<TopBar_Canvas>();
+				bar.panel = Make.Obj("panel", o);
+				bar.panel.AddComponent<CanvasGroup>();
+				bar.goldText = Make.Text("gold", bar.panel);
+				bar.silverText = Make.Text("silver", bar.panel);
+				bar.energyText = Make.Text("energy", bar.panel);
+				bar.energyTimerText = Make.Text("energyTimer", bar.panel);
+				bar.xpText = Make.Text("xp", bar.panel);
+			});
+		}
+
+		/// <summary>A card: its art, child 0 its symbol, child 1 its health.</summary>
+		static CardObj Card(GameObject o)
+		{
+			o.AddComponent<SpriteRenderer>();
+			var card = o.AddComponent<CardObj>();
+			card.symbol = Make.Add<SpriteRenderer>("symbol", o, -0.6f, 0.8f).gameObject;
+			card.healthText = Make.TextMesh("health", o, 0.6f, 0.8f);
+			return card;
+		}
+
+		static SpriteRenderer Hidden(string name)
+		{
+			var sr = Make.Add<SpriteRenderer>(name);
+			sr.enabled = false;
+			return sr;
+		}
+
+		static ParticleSortingFix Particles(GameObject o)
+		{
+			o.AddComponent<ParticleSystem>();
+			o.AddComponent<Renderer>();
+			return o.AddComponent<ParticleSortingFix>();
+		}
+
+		static GenericMsgScr Message(string name, float x, float y)
+		{
+			var msg = Message(Make.Obj(name, null, x, y), -1);
+			msg.gameObject.SetActive(false);
+			return msg;
+		}
+
+		/// <summary>A message box in front of the board: its text and the OK, No and Yes buttons.</summary>
+		static GenericMsgScr Message(GameObject o, float z)
+		{
+			o.AddComponent<SpriteRenderer>();
+			o.transform.position = new Vector3(o.transform.position.x, o.transform.position.y, z);
+			var msg = o.AddComponent<GenericMsgScr>();
+			msg.msgText = Make.TextMesh("msgText", o);
+			msg.okButton = Make.Sprite("okButton", o, 0, -0.8f).gameObject;
+			msg.okText = Make.TextMesh("okText", msg.okButton);
+			msg.noButton = Make.Sprite("noButton", o, -1.2f, -0.8f).gameObject;
+			msg.noText = Make.TextMesh("noText", msg.noButton);
+			msg.yesButton = Make.Sprite("yesButton", o, 1.2f, -0.8f).gameObject;
+			msg.yesText = Make.TextMesh("yesText", msg.yesButton);
+			return msg;
+		}
+
+		/// <summary>The reward window, closed until a round ends (RewardsPF.init opens it).</summary>
+		static RewardsPF RewardWindow()
+		{
+			var o = Make.Add<SpriteRenderer>("rewardWindow").gameObject;
+			var w = o.AddComponent<RewardsPF>();
+			w.rewardCard = Make.Add<SpriteRenderer>("rewardCard", o).gameObject.AddComponent<CardObj>();
+			w.cardObjCollider = w.rewardCard.gameObject.AddComponent<BoxCollider2D>();
+			w.cardParticlesTop = Particles(Make.Obj("particlesTop", o));
+			w.cardParticleBottom = Particles(Make.Obj("particlesBottom", o));
+			w.windowSilver = Make.Obj("windowSilver", o, 2, 0).transform;
+			w.silverAmt = Make.TextMesh("silverAmt", w.windowSilver.gameObject);
+			w.windowGold = Make.Obj("windowGold", o, -2, 0).transform;
+			w.goldAmt = Make.TextMesh("goldAmt", w.windowGold.gameObject);
+			w.congratsText = Make.TextMesh("congratsText", o, 0, 1);
+			w.cardGlare = Make.Add<SpriteRenderer>("cardGlare", o);
+			w.replayBtn = Make.Sprite("replayBtn", o, -1, -1).gameObject;
+			w.replayBtn.tag = "replay";
+			w.nextButton = Button2D("nextButton", o, 1);
+			w.speedUpButton = Button2D("speedUpButton", o, 0);
+			Make.TextMesh("speedUpText", w.speedUpButton);
+			w.myCardButton = Button2D("myCardButton", o, -2);
+			w.bMessageButton = Button2D("bMessageButton", o, 2);
+			w.facebookButton = Button2D("facebookButton", o, -3);
+			w.twitterButton = Button2D("twitterButton", o, 3);
+			var stars = Make.Obj("stars", o, 0, 1.5f);
+			w.starObjs = new GameObject[3];
+			for (int i = 0; i < 3; i++) w.starObjs[i] = Make.Add<SpriteRenderer>("star" + i, stars).gameObject;
+			o.SetActive(false);
+			return w;
+		}
+
+		static GameObject Button2D(string name, GameObject parent, float x)
+		{
+			var b = Make.Add<SpriteRenderer>(name, parent, x, -2).gameObject;
+			b.AddComponent<BoxCollider2D>();
+			return b;
+		}
+	}
+
+	/// <summary>Host side only: keeps a board symbol's object named after its cell, "[i j]" as
+	/// Match3Mode names it when it makes the symbol, so the commands can name a cell after falls and swaps.</summary>
+	public class CellName : MonoBehaviour
+	{
+		void Update()
+		{
+			ItemScript s = GetComponent<ItemScript>();
+			name = "[" + s.i + " " + s.j + "]";
+		}
+	}
+}

@@ -1,0 +1,118 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Play
+{
+	/// <summary>The home screen: HomeScreenManager over the "Canvas" with its daily quest button and blocker,
+	/// the top bar, "soundObj"; the daily quest panel (rows list with the daily reward row first, timer, close
+	/// button), the quest row, the daily reward screen and the reward window they open.</summary>
+	[Scene("quests", "HomeScreen")]
+	public static class QuestsScene
+	{
+		public static void Build(Host host)
+		{
+			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
+			Make.Camera();
+			Make.Prefab("Prefabs/DailyQuest/DailyQuest", Row);
+			Make.Prefab("Prefabs/DailyQuest/DailyQuestPanel", root =>
+			{
+				var m = root.AddComponent<DailyQuestManager>();
+				m.blocker = Make.Add<Image>("blocker", root).gameObject;
+				m.mainPanel = Make.Obj("questList", root);
+				m.dailyReward = Make.Obj("DailyReward", m.mainPanel);
+				Row(m.dailyReward);
+				m.timerText = Make.Text("timerText", root);
+				Make.Button("closeButton", root, m.CloseButton);
+			});
+			Make.Prefab("Prefabs/DailyReward/DailyReward", root =>
+			{
+				var d = root.AddComponent<DailyReward>();
+				d.goldText = Make.Text("goldText", root);
+				d.silverText = Make.Text("silverText", root);
+				d.cardImage = Make.Add<Image>("cardImage", root);
+				Make.Button("claimButton", root, d.OnButtonPressClaim);
+			});
+			RewardWindow();
+
+			var bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");
+			bar.goldText = Make.Text("goldText", bar.gameObject);
+			bar.silverText = Make.Text("silverText", bar.gameObject);
+			bar.energyText = Make.Text("energyText", bar.gameObject);
+			bar.energyTimerText = Make.Text("energyTimerText", bar.gameObject);
+			bar.xpText = Make.Text("xpText", bar.gameObject);
+			bar.panel = Make.Add<CanvasGroup>("panel", bar.gameObject).gameObject;
+			bar.messagePanel = Make.Obj("messagePanel", bar.gameObject);
+			bar.messageText = Make.Text("messageText", bar.messagePanel);
+			bar.messagePanel.SetActive(false);
+
+			var home = Make.Add<HomeScreenManager>("HomeScreen");
+			home.topBar = bar;
+			home.mainPanel = Make.Add<Canvas>("Canvas").gameObject;
+			home.blocker = Make.Obj("blocker", home.mainPanel);
+			home.blocker.SetActive(false);
+			Make.Button("DailyQuestsButton", home.mainPanel, home.CheckDailyQuest);
+			Make.Add<AudioSource>("soundObj").gameObject.AddComponent<GameSound>();
+		}
+
+		/// <summary>A quest row: background, title, reward panel (gold, silver, card), progress, slider,
+		/// claw and the PLAY/CLAIM button.</summary>
+		static void Row(GameObject root)
+		{
+			var q = root.AddComponent<DailyQuest>();
+			q.bgImg = root.AddComponent<Image>();
+			q.mainBGImage = q.bgImg;
+			q.clawSprite = Resources.Load<Sprite>("Sprites/DailyQuest/claw");
+			q.parchmentSprite = Resources.Load<Sprite>("Sprites/DailyQuest/parchment");
+			q.titleText = Make.Text("titleText", root);
+			q.rewardPanel = Make.Add<HorizontalLayoutGroup>("rewardPanel", root);
+			q.goldPanel = Make.Obj("goldPanel", q.rewardPanel.gameObject);
+			q.goldText = Make.Text("goldText", q.goldPanel);
+			q.silverPanel = Make.Obj("silverPanel", q.rewardPanel.gameObject);
+			q.silverText = Make.Text("silverText", q.silverPanel);
+			q.cardImage = Make.Add<Image>("cardImage", q.rewardPanel.gameObject);
+			q.progressText = Make.Text("progressText", root);
+			q.slider = Make.Add<Slider>("slider", root);
+			q.fillArea = Make.Add<Image>("fill", q.slider.gameObject);
+			q.clawImage = Make.Add<Image>("clawImage", root);
+			q.clawImage.gameObject.SetActive(false);
+			q.claimButton = Make.Button("claimButton", root, q.OnButtonPressed);
+			Make.Text("Text", q.claimButton.gameObject);
+		}
+
+		/// <summary>The reward window a card reward opens (RewardsPF.init and its drop on the home screen).</summary>
+		static void RewardWindow()
+		{
+			Make.Prefab("Prefabs/ParticleSmokeReward", root => Particles(root));
+			Make.Prefab("Prefabs/RewardWindow", root =>
+			{
+				root.AddComponent<SpriteRenderer>();
+				var w = root.AddComponent<RewardsPF>();
+				w.rewardCard = Make.Add<SpriteRenderer>("rewardCard", root).gameObject.AddComponent<CardObj>();
+				w.cardObjCollider = w.rewardCard.gameObject.AddComponent<BoxCollider2D>();
+				w.cardParticlesTop = Particles(Make.Obj("particlesTop", root));
+				w.cardParticleBottom = Particles(Make.Obj("particlesBottom", root));
+				w.cardGlare = Make.Add<SpriteRenderer>("cardGlare", root);
+				w.silverAmt = Make.TextMesh("silverAmt", root);
+				w.goldAmt = Make.TextMesh("goldAmt", root);
+				w.windowSilver = w.silverAmt.transform;
+				w.windowGold = w.goldAmt.transform;
+				w.replayBtn = Make.Obj("replayBtn", root);
+				w.bMessageButton = Make.Obj("bMessageButton", root);
+				w.myCardButton = Make.Add<BoxCollider2D>("myCardButton", root).gameObject;
+				w.nextButton = Make.Add<BoxCollider2D>("nextButton", root).gameObject;
+				w.speedUpButton = Make.Obj("speedUpButton", root);
+				w.starObjs = new GameObject[0];
+				var levelUp = Make.Add<LevelUp>("levelUp", root);
+				levelUp.glare = Make.Add<SpriteRenderer>("glare", levelUp.gameObject);
+				levelUp.levelText = Make.TextMesh("levelText", levelUp.gameObject);
+			});
+		}
+
+		static ParticleSortingFix Particles(GameObject go)
+		{
+			go.AddComponent<ParticleSystem>();
+			go.AddComponent<Renderer>();
+			return go.AddComponent<ParticleSortingFix>();
+		}
+	}
+}
