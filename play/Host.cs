@@ -47,6 +47,7 @@ namespace Play
 			EngineHost.Log = s => output.WriteLine(s);
 			EngineHost.SceneLoadRequested = name => pendingScene = name;
 			ExitGames.Client.Photon.Chat.ChatServer.Reset();
+			Unibiller.Reset();
 			if (dataFile != null) ParseStore.Load(dataFile);
 			else ParseStore.Reset();
 			// the game's start-up: the server session loads the metadata and the player

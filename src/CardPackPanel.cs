@@ -75,8 +75,6 @@ public class CardPackPanel : MonoBehaviour {
 				if(sc.gameObject.activeSelf) {
 					StartCoroutine(sc.FlipCard());
 				}
-				
-				ChangeRevealButton();
 			}
 		}
 		else {
@@ -155,8 +153,8 @@ public class CardPackPanel : MonoBehaviour {
 					powerObj.GetComponentInChildren<Image>().overrideSprite = Store_Canvas.PowerUpSprite(false, count, false);
 					powerObj.transform.SetParent(powerUpObj.transform.parent.transform);
 					powerObj.transform.localScale = Vector3.one;
-	                count++;
 	            }
+	            count++;
             }
             
             count = 0;
@@ -169,8 +167,8 @@ public class CardPackPanel : MonoBehaviour {
 					powerObj.GetComponentInChildren<Image>().overrideSprite = Store_Canvas.PowerUpSprite(true, count, false);
 					powerObj.transform.SetParent(powerUpObj.transform.parent.transform);
 					powerObj.transform.localScale = Vector3.one;
-					count++;
 				}
+				count++;
 			}
 		}
 	}

@@ -1615,7 +1615,7 @@ public class Match3Mode : MonoBehaviour
 				{
 					tutorialState = tutorialState + 1;
 					genericMessage.close ();
-					genericMessage.init (tutorialText6, "OK");
+					genericMessage.init (tutorialText6, "OK", CloseMessageAction);
 				}
                 setState(s_idle);
             }

@@ -30,8 +30,9 @@ public class Values {
 	public const int scn_cardCollection = 10;
 	public const int scn_wheelOfFortune = 11;
 
-	// Match-3 symbols; sprites are "Sprites/Match3Symbols/i_" + name.
-	public static string[] symbolNames = { "fire", "water", "earth", "air", "light", "dark" };
+	// Match-3 symbols; sprites are "Sprites/Match3Symbols/i_" + name. Cards carry the first six; the
+	// seventh only fills boards (Match3Mode's tutorial board holds index 6).
+	public static string[] symbolNames = { "fire", "water", "earth", "air", "light", "dark", "spirit" };
 
 	// Daily quest types (DailyQuestsMeta.questType).
 	public const int dq_playMatch3 = 1;

@@ -36,7 +36,7 @@ namespace Play
 			m3.powerUpHintDialog = Make.Obj("powerUpHint");
 			m3.powerUpHintDialog.SetActive(false);
 			m3.powerUpBG = Make.Obj("powerUpBG");
-			Make.Add<Image>("bg", m3.powerUpBG);
+			Make.Add<Image>("bg", m3.powerUpBG).color = new Color(1, 1, 1, .4f);	// the hint flashes it up to full
 
 			// tutorial
 			m3.genericMessage = Message("genericMessage", 0, 3.6f);
@@ -50,6 +50,9 @@ namespace Play
 			m3.familyArrow = Make.Add<SpriteRenderer>("familyArrow").gameObject;
 			m3.familyArrow.SetActive(false);
 
+			var back = Make.Add<SpriteRenderer>("backBtn", null, -8, 4.4f).gameObject;
+			back.AddComponent<BoxCollider2D>();
+			back.AddComponent<BackButton>();
 			m3.rewardWindow = RewardWindow();
 			var levelUp = Make.Add<LevelUp>("levelUp");
 			levelUp.glare = Make.Add<SpriteRenderer>("glare", levelUp.gameObject);

@@ -4,8 +4,8 @@ using UnityEngine.UI;
 namespace Play
 {
 	/// <summary>The home screen: HomeScreenManager over the "Canvas" with its daily quest button and blocker,
-	/// the top bar, "soundObj"; the daily quest panel (rows list with the daily reward row first, timer, close
-	/// button), the quest row, the daily reward screen and the reward window they open.</summary>
+	/// the top bar, "soundObj"; the daily quest panel (rows list with the daily reward row first, the refresh
+	/// button holding the countdown, close button), the quest row, the daily reward screen and the reward window they open.</summary>
 	[Scene("quests", "HomeScreen")]
 	public static class QuestsScene
 	{
@@ -21,7 +21,9 @@ namespace Play
 				m.mainPanel = Make.Obj("questList", root);
 				m.dailyReward = Make.Obj("DailyReward", m.mainPanel);
 				Row(m.dailyReward);
-				m.timerText = Make.Text("timerText", root);
+				var refresh = Make.Button("refreshButton", root);
+				refresh.gameObject.AddComponent<refreshButton>();
+				m.timerText = Make.Text("timerText", refresh.gameObject);
 				Make.Button("closeButton", root, m.CloseButton);
 			});
 			Make.Prefab("Prefabs/DailyReward/DailyReward", root =>

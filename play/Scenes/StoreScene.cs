@@ -15,7 +15,6 @@ namespace Play
 		{
 			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
 			Make.Prefab("Prefabs/unibillObject", root => root.AddComponent<uniBillData>());
-			Unibiller.Reset();
 			EngineHost.Run(() => uniBillData.Instance.InitUnibill());
 
 			TopBar_Canvas bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");

@@ -125,7 +125,7 @@ namespace Game.Tests
 			// the countdown runs to one second after the next midnight
 			DateTime now = DateTime.UtcNow;
 			double expected = (now.Date.AddDays(1).AddSeconds(1) - now).TotalSeconds;
-			string[] hms = GameObject.Find(Panel + "/timerText").GetComponent<Text>().text.Split('>').Last().Split(':');
+			string[] hms = GameObject.Find(Panel + "/refreshButton/timerText").GetComponent<Text>().text.Split('>').Last().Split(':');
 			double shown = int.Parse(hms[0]) * 3600 + int.Parse(hms[1]) * 60 + int.Parse(hms[2]);
 			Assert.InRange(shown - expected, -3, 3);
 

@@ -1,0 +1,103 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Play
+{
+	/// <summary>The home screen (HomeScreenManager with its mainPanel, the top bar with its inventory-full window)
+	/// with billing started and the card pack panel prefab registered; then a pack of the store data is opened as
+	/// the store does once it is bought: the pack's rewards from the store server, then CardPackPanel.Init.</summary>
+	[Scene("cardpack")]
+	public static class CardPackScene
+	{
+		public const string PackId = "cardpack_basic";
+
+		public static void Build(Host host)
+		{
+			Home();
+			StoreData pack = ServerData.Instance.store.storeData.Find(d => d.packId == PackId);
+			EngineHost.Run(() => ServerData.Instance.store.GetCardPackRewards(pack.packId, ServerData.Instance.my_player.playerObjectId));
+			EngineHost.Run(() =>
+			{
+				GameObject window = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Store/CardPack_Panel_new")) as GameObject;
+				window.transform.SetParent(((HomeScreenManager)Object.FindObjectOfType(typeof(HomeScreenManager))).mainPanel.transform, false);
+				window.GetComponent<CardPackPanel>().Init(ServerData.Instance.store.cardPackRewardIds, pack.commonPowerUps, pack.elitePowerUps, pack.locksInCardPack);
+			});
+		}
+
+		/// <summary>The home screen as it stands before a pack is opened; its featured offer buys the featured pack.</summary>
+		public static void Home()
+		{
+			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
+			Make.Camera();
+			Make.Prefab("Prefabs/unibillObject", root => root.AddComponent<uniBillData>());
+			EngineHost.Run(() => uniBillData.Instance.InitUnibill());
+			Make.Prefab("Prefabs/Store/CardPack_Panel_new", Panel);
+
+			TopBar_Canvas bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");
+			GameObject b = bar.gameObject;
+			bar.goldText = Make.Text("Gold", b);
+			bar.silverText = Make.Text("Silver", b);
+			bar.energyText = Make.Text("Energy", b);
+			bar.energyTimerText = Make.Text("EnergyTimer", b);
+			bar.xpText = Make.Text("XP", b);
+			bar.messagePanel = Make.Obj("MessagePanel", b);
+			bar.messageText = Make.Text("MessageText", bar.messagePanel);
+			bar.messagePanel.SetActive(false);
+			CardMaxWindow max = bar.cardMaxWindow = Make.Add<CardMaxWindow>("CardMaxWindow", b);
+			max.messageText = Make.Text("CardMaxText", max.gameObject);
+			Make.Button("CardMaxMyCards", max.gameObject, max.OnButtonPressMyCards);
+			Make.Button("CardMaxClose", max.gameObject, max.OnButtonPressClose);
+			max.gameObject.SetActive(false);
+
+			HomeScreenManager home = Make.Add<HomeScreenManager>("HomeScreen");
+			home.topBar = bar;
+			home.mainPanel = Make.Add<Canvas>("Canvas").gameObject;
+			home.blocker = Make.Obj("blocker", home.mainPanel);
+			home.blocker.SetActive(false);
+			StoreData featured = ServerData.Instance.store.storeData.Find(d => d.storeType == storePackType.featured);
+			Make.Button("FeaturedOffer", home.mainPanel, () => {
+				uniBillData.Instance.specialPack = featured;
+				Store_Canvas.BeginUnibill(Unibiller.GetPurchasableItemById(featured.packId), featured);
+			});
+		}
+
+		/// <summary>CardPackPanel: seven face-down card slots (hidden until dealt), REVEAL/CLAIM and MY DECK,
+		/// the power-up panel with its item template (image and count), the lock panel with its count.</summary>
+		static void Panel(GameObject root)
+		{
+			CardPackPanel p = root.AddComponent<CardPackPanel>();
+			GameObject cards = Make.Obj("Cards", root);
+			for (int i = 0; i < p.storeCards.Length; i++)
+			{
+				Button card = Make.Button("Card" + i, cards);
+				Store_Card sc = p.storeCards[i] = card.gameObject.AddComponent<Store_Card>();
+				card.gameObject.AddComponent<RectTransform>();
+				card.GetComponent<Image>().sprite = Resources.Load<Sprite>("Sprites/Store/cardBack");
+				card.onClick.AddListener(sc.OnButtonPressCard);
+				sc.cardRewardImage = Make.Add<Image>("CardImage" + i, card.gameObject);
+				sc.cardRewardImage.gameObject.SetActive(false);
+				card.gameObject.SetActive(false);
+			}
+			p.revealClaimButton = Make.Button("RevealClaim", root, p.RevealClaimButton);
+			p.revealClaimText = Make.Text("RevealClaimText", p.revealClaimButton.gameObject);
+			p.myDeckButton = Make.Button("MyDeck", root, p.MyDeckButton);
+			p.match3PowerUpPanel = Make.Obj("PowerUpPanel", root);
+			p.powerUpObj = Make.Obj("PowerUp", p.match3PowerUpPanel);
+			Make.Add<Image>("PowerUpImage", p.powerUpObj);
+			Make.Text("PowerUpCount", p.powerUpObj);
+			p.powerUpObj.SetActive(false);
+			p.match3PowerUpPanel.SetActive(false);
+			p.lockPanel = Make.Obj("LockPanel", root);
+			Make.Add<Image>("LockImage", p.lockPanel);
+			Make.Text("LockCount", p.lockPanel);
+			p.lockPanel.SetActive(false);
+		}
+	}
+
+	/// <summary>The same home screen with no pack open: the featured offer's purchase opens one.</summary>
+	[Scene("cardpackhome")]
+	public static class CardPackHomeScene
+	{
+		public static void Build(Host host) { CardPackScene.Home(); }
+	}
+}
