@@ -50,6 +50,8 @@ namespace Play
 			Unibiller.Reset();
 			if (dataFile != null) ParseStore.Load(dataFile);
 			else ParseStore.Reset();
+			// a returning device knows its player (the data's first); the first screen is a new device's
+			if (scene != FirstScene) PlayerPrefs.SetString("playerObjectId", ParseStore.All("player")[0].ObjectId);
 			// the game's start-up: the server session loads the metadata and the player
 			EngineHost.Run(() => ServerData.Instance.enabled = true);
 			for (int i = 0; i < 30 && !ServerData.Instance.allStartupDataLoaded; i++) EngineHost.Step();

@@ -11,8 +11,6 @@ namespace Play
 	{
 		public static void Build(Host host)
 		{
-			if (Application.loadedLevelName == "")
-				FirstStartOnThisDevice();
 			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_mainMenu]);
 			Make.Camera();
 			var sound = Make.Obj("soundObj");
@@ -95,17 +93,6 @@ namespace Play
 			msg.okText = Make.TextMesh("OkText", ok.gameObject);
 			msg.gameObject.SetActive(false);
 			ca.tutorialMsg = msg;
-		}
-
-		// The app has just started (no level loaded before) and this device has no player yet. The host's
-		// start-up ran before the scene (the game's runs as this screen opens) and, with no player saved on the
-		// device, took the server's first player, as it does for the host's other scenes; a new device's lookup
-		// finds none, so the session is left as that lookup leaves it: no player and the start-up data not
-		// loaded. The login's Guest then makes the guest player (and saves it on the device).
-		static void FirstStartOnThisDevice()
-		{
-			ServerData.Instance.my_player = new PlayerData();
-			ServerData.Instance.allStartupDataLoaded = false;
 		}
 
 		static GameObject Rect(GameObject go)
