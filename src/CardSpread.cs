@@ -21,6 +21,16 @@ public class CardSpread : MonoBehaviour {
 	void Start()
 	{
 		GetComponent<TextMesh>().text = leveledUp ? "Level Up!" : canGetSeasonReward == 1 ? "Mid Season Reward" : "Season Reward";
+		// the reward tier shown is claimed: the next tier of the season is the one to earn
+		PlayerData player = ServerData.Instance.my_player;
+		if (canGetSeasonReward > 0)
+		{
+			System.Collections.Generic.List<int> claimed = canGetSeasonReward == 1 ? player.seasonMiddleRewardClmd : player.seasonRewardClaimed;
+			while (claimed.Count < player.seasonIdx)
+				claimed.Add(0);
+			claimed[player.seasonIdx - 1]++;
+			player.savePlayer();
+		}
 	}
 
 	void Update()

@@ -214,11 +214,13 @@ public class PlayerData {
 	public void SubtractCommonPowerups(int type, int amount, Values.miniGameType game){
 		List<int> powerUps = game == Values.miniGameType.match3 ? m3CommonPowerUps : memCommonPowerUps;
 		powerUps[type] = Math.Max(0, powerUps[type] - amount);
+		savePlayer();
 	}
 
 	public void SubtractElitePowerups(int type, int amount, Values.miniGameType game){
 		List<int> powerUps = game == Values.miniGameType.match3 ? m3ElitePowerUps : memElitePowerUps;
 		powerUps[type] = Math.Max(0, powerUps[type] - amount);
+		savePlayer();
 	}
 
 	public int getTutorialState(){
@@ -280,8 +282,8 @@ public class PlayerData {
 
 	/// <summary>
 	/// Reward tier rewardType (1..3) of a season is earned when every quest of the season (of its
-	/// first half for the middle reward) was won with at least rewardType stars. Returns the tier,
-	/// or 0 when it is not earned.
+	/// first half for the middle reward) was won with at least rewardType stars. Returns 1 (middle)
+	/// or 2 (end of season) when it is earned, else 0.
 	/// </summary>
 	public int isSeasonRewardsComplete(ServerData srvr, int seasonIdx, int rewardType, bool middle){
 		SeasonMeta season;
@@ -299,7 +301,7 @@ public class PlayerData {
 				}
 			}
 		}
-		return rewardType;
+		return middle ? 1 : 2;
 	}
 
 	/// <summary>

@@ -13,7 +13,6 @@ public class StoreServer {
 	public bool hasCardPackRewards;
 
 	// cards in a pack that does not list its cards
-	const int randomPackSize = 3;
 
 	public void LoadStoreData(IEnumerable<ParseObject> packs){
 		storeData.Clear();
@@ -65,38 +64,11 @@ public class StoreServer {
 	}
 
 	/// <summary>
-	/// Asks the server for the cards of the pack (packId or objectId); when it cannot answer they are
-	/// drawn here: the pack's own cards, or random cards by rarity. Sets hasCardPackRewards when
-	/// cardPackRewardIds is ready.
+	/// The cards of the pack (packId or objectId) as the server's store record lists them; sets
+	/// hasCardPackRewards when cardPackRewardIds is ready.
 	/// </summary>
 	public void GetCardPackRewards(string packId, string playerId){
-		hasCardPackRewards = false;
-		Dictionary<string, object> parameters = new Dictionary<string, object>();
-		parameters.Add("packId", packId);
-		parameters.Add("playerId", playerId);
-		ParseCloud.CallFunctionAsync<IList<string>>("getCardPackRewards", parameters).ContinueWith(t => {
-			if(sUtil.isNotParseError(t))
-				cardPackRewardIds = new List<string>(t.Result);
-			else
-				cardPackRewardIds = DrawCardPackRewards(storeData.Find(d => d.packId == packId || d.objectId == packId));
-			hasCardPackRewards = true;
-		});
-	}
-
-	List<string> DrawCardPackRewards(StoreData pack){
-		if(pack != null && pack.cardIds.Count > 0)
-			return new List<string>(pack.cardIds);
-		List<CardMeta> metas = new List<CardMeta>(ServerData.Instance.cardsMetaList.Values);
-		List<string> ids = new List<string>();
-		for(int i = 0; i < randomPackSize; i++){
-			// 70% common, 25% rarity 2, 5% rarity 3
-			int roll = UnityEngine.Random.Range(0, 100);
-			int rarity = roll < 70 ? 1 : (roll < 95 ? 2 : 3);
-			List<CardMeta> pool = metas.FindAll(m => m.rarity == rarity);
-			if(pool.Count == 0)
-				pool = metas;
-			ids.Add(pool[UnityEngine.Random.Range(0, pool.Count)].objectID);
-		}
-		return ids;
+		cardPackRewardIds = new List<string>(storeData.Find(d => d.packId == packId || d.objectId == packId).cardIds);
+		hasCardPackRewards = true;
 	}
 }

@@ -53,16 +53,9 @@ namespace Play
 			var back = Make.Add<SpriteRenderer>("backBtn", null, -8, 4.4f).gameObject;
 			back.AddComponent<BoxCollider2D>();
 			back.AddComponent<BackButton>();
-			m3.rewardWindow = RewardWindow();
-			var levelUp = Make.Add<LevelUp>("levelUp");
-			levelUp.glare = Make.Add<SpriteRenderer>("glare", levelUp.gameObject);
-			levelUp.levelText = Make.TextMesh("levelText", levelUp.gameObject);
+			m3.rewardWindow = RewardWindowParts.Build();	// the reward window, "levelUp" and their prefabs
 
-			// the power-up menu as far as Match3Mode uses it (its button bar)
-			var menu = Make.Add<PowerUpMenu>("PowerUpMenu");
-			menu.match3 = m3;
-			menu.backDrop = m3.backDrop;
-			m3.powerUpButton = Make.Button("powerUpButton", menu.gameObject, menu.OpenPowerUp);
+			PowerUpParts.Build(m3);	// the power-up menu, its list window and offer
 		}
 
 		static void Prefabs()
@@ -76,26 +69,13 @@ namespace Play
 				o.transform.localScale = new Vector3(.9f, .9f, 1);
 			});
 			Make.Prefab("Prefabs/cardObj", o => Card(o));
-			Make.Prefab("Prefabs/artifactCardObj", o => o.AddComponent<SpriteRenderer>().gameObject.AddComponent<CardObj>());
 			Make.Prefab("Prefabs/hitAmount", o => { o.AddComponent<TextMesh>(); o.AddComponent<HitRising>(); });
-			foreach (var p in new[] { "explosion", "particleHealth", "particleDeath", "ParticleSmokeReward" })
+			foreach (var p in new[] { "explosion", "particleHealth", "particleDeath" })
 				Make.Prefab("Prefabs/" + p, o => Particles(o));
 			foreach (var p in new[] { "trailEffect", "trailEffectEnemy" })
 				Make.Prefab("Prefabs/" + p, o => { o.AddComponent<TrailRenderer>(); o.AddComponent<ArcShot>(); });
 			Make.Prefab("Prefabs/matchEffect", o => { o.AddComponent<SpriteRenderer>(); o.AddComponent<TrailRenderer>(); o.AddComponent<SymbolParticles>(); });
 			Make.Prefab("Prefabs/Utilities/2BtnGenericMessage", o => Message(o, 0));
-			Make.Prefab("Prefabs/StartingPointForCardSpread", o => { o.AddComponent<TextMesh>(); o.AddComponent<CardSpread>(); });
-			Make.Prefab("Prefabs/TopBar/TopBar_Canvas", o =>
-			{
-				var bar = o.AddComponent<TopBar_Canvas>();
-				bar.panel = Make.Obj("panel", o);
-				bar.panel.AddComponent<CanvasGroup>();
-				bar.goldText = Make.Text("gold", bar.panel);
-				bar.silverText = Make.Text("silver", bar.panel);
-				bar.energyText = Make.Text("energy", bar.panel);
-				bar.energyTimerText = Make.Text("energyTimer", bar.panel);
-				bar.xpText = Make.Text("xp", bar.panel);
-			});
 		}
 
 		/// <summary>A card: its art, child 0 its symbol, child 1 its health.</summary>
@@ -143,44 +123,6 @@ namespace Play
 			msg.yesButton = Make.Sprite("yesButton", o, 1.2f, -0.8f).gameObject;
 			msg.yesText = Make.TextMesh("yesText", msg.yesButton);
 			return msg;
-		}
-
-		/// <summary>The reward window, closed until a round ends (RewardsPF.init opens it).</summary>
-		static RewardsPF RewardWindow()
-		{
-			var o = Make.Add<SpriteRenderer>("rewardWindow").gameObject;
-			var w = o.AddComponent<RewardsPF>();
-			w.rewardCard = Make.Add<SpriteRenderer>("rewardCard", o).gameObject.AddComponent<CardObj>();
-			w.cardObjCollider = w.rewardCard.gameObject.AddComponent<BoxCollider2D>();
-			w.cardParticlesTop = Particles(Make.Obj("particlesTop", o));
-			w.cardParticleBottom = Particles(Make.Obj("particlesBottom", o));
-			w.windowSilver = Make.Obj("windowSilver", o, 2, 0).transform;
-			w.silverAmt = Make.TextMesh("silverAmt", w.windowSilver.gameObject);
-			w.windowGold = Make.Obj("windowGold", o, -2, 0).transform;
-			w.goldAmt = Make.TextMesh("goldAmt", w.windowGold.gameObject);
-			w.congratsText = Make.TextMesh("congratsText", o, 0, 1);
-			w.cardGlare = Make.Add<SpriteRenderer>("cardGlare", o);
-			w.replayBtn = Make.Sprite("replayBtn", o, -1, -1).gameObject;
-			w.replayBtn.tag = "replay";
-			w.nextButton = Button2D("nextButton", o, 1);
-			w.speedUpButton = Button2D("speedUpButton", o, 0);
-			Make.TextMesh("speedUpText", w.speedUpButton);
-			w.myCardButton = Button2D("myCardButton", o, -2);
-			w.bMessageButton = Button2D("bMessageButton", o, 2);
-			w.facebookButton = Button2D("facebookButton", o, -3);
-			w.twitterButton = Button2D("twitterButton", o, 3);
-			var stars = Make.Obj("stars", o, 0, 1.5f);
-			w.starObjs = new GameObject[3];
-			for (int i = 0; i < 3; i++) w.starObjs[i] = Make.Add<SpriteRenderer>("star" + i, stars).gameObject;
-			o.SetActive(false);
-			return w;
-		}
-
-		static GameObject Button2D(string name, GameObject parent, float x)
-		{
-			var b = Make.Add<SpriteRenderer>(name, parent, x, -2).gameObject;
-			b.AddComponent<BoxCollider2D>();
-			return b;
 		}
 	}
 

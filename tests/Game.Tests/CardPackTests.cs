@@ -28,7 +28,7 @@ namespace Game.Tests
 			CardPackPanel panel = Panel();
 			Assert.Same(GameObject.Find("Canvas").transform, panel.transform.parent);
 			Assert.Equal(new[] { true, true, true, true, false, false, false }, panel.storeCards.Select(c => c.gameObject.activeSelf));
-			Assert.All(panel.storeCards, c => Assert.Null(c.GetComponent<Image>().overrideSprite));
+			Assert.All(panel.storeCards, c => Assert.Same(c.GetComponent<Image>().sprite, c.GetComponent<Image>().overrideSprite));
 			Assert.Equal("REVEAL", Shown("RevealClaimText"));
 			Assert.False(panel.myDeckButton.interactable);
 

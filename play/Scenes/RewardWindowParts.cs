@@ -1,0 +1,160 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Play
+{
+	/// <summary>The reward window of the round scenes (match3, hidden): the window with its card, texts,
+	/// stars and sprite buttons, its tutorial message and arrow, the card detail (GetCard) its card opens,
+	/// the "levelUp" object, and the prefabs RewardsPF loads. The scene builds its own "backBtn".</summary>
+	public static class RewardWindowParts
+	{
+		/// <summary>Builds the parts and registers the prefabs; the window stays closed until RewardsPF.init.</summary>
+		public static RewardsPF Build()
+		{
+			Prefabs();
+			var levelUp = Make.Add<LevelUp>("levelUp");
+			levelUp.glare = Make.Add<SpriteRenderer>("glare", levelUp.gameObject);
+			levelUp.levelText = Make.TextMesh("levelText", levelUp.gameObject);
+
+			var o = Make.Add<SpriteRenderer>("rewardWindow").gameObject;
+			var w = o.AddComponent<RewardsPF>();
+			w.bragMessage = "I just won a new card!";
+			w.rewardCard = Make.Add<SpriteRenderer>("rewardCard", o).gameObject.AddComponent<CardObj>();
+			w.cardParticlesTop = Particles(Make.Obj("particlesTop", o));
+			w.cardParticleBottom = Particles(Make.Obj("particlesBottom", o));
+			w.windowSilver = Make.Obj("windowSilver", o, 2, 0).transform;
+			w.silverAmt = Make.TextMesh("silverAmt", w.windowSilver.gameObject);
+			w.windowGold = Make.Obj("windowGold", o, -2, 0).transform;
+			w.goldAmt = Make.TextMesh("goldAmt", w.windowGold.gameObject);
+			w.congratsText = Make.TextMesh("congratsText", o, 0, 1);
+			w.cardGlare = Make.Add<SpriteRenderer>("cardGlare", o);
+			w.replayBtn = Make.Sprite("replayBtn", o, -1, -1).gameObject;	// RewardsPF raycasts for its tag
+			w.replayBtn.tag = "replay";
+			w.nextButton = Button2D("nextButton", o, 1, -2, w.CloseRewardsWindow);
+			w.speedUpButton = Button2D("speedUpButton", o, 0, -2, null);
+			Make.TextMesh("speedUpText", w.speedUpButton);
+			w.myCardButton = Button2D("myCardButton", o, -2, -2, () => Util.loadScene(Values.scenes[Values.scn_deckBuilder]));
+			w.myCardButton.AddComponent<RewardMyCardButton>();
+			w.bMessageButton = Button2D("bMessageButton", o, 2, -2, null);
+			w.facebookButton = Button2D("facebookButton", o, -3, -2, null);
+			w.twitterButton = Button2D("twitterButton", o, 3, -2,
+				() => TwitterUtil.PostImageToTwitter(w.rewardCard.GetComponent<SpriteRenderer>().sprite, w.bragMessage));
+			w.twitterButton.AddComponent<TwitterUtil>();
+			var stars = Make.Obj("stars", o, 0, 1.5f);
+			w.starObjs = new GameObject[3];
+			for (int i = 0; i < 3; i++) w.starObjs[i] = Make.Add<SpriteRenderer>("star" + i, stars).gameObject;
+			w.tutorialArrow = Make.Add<arrowBounce>("rewardArrow", o);
+			w.tutorialArrow.gameObject.AddComponent<SpriteRenderer>();
+			w.tutorialArrow.gameObject.SetActive(false);
+			w.genericMessage = Message(Make.Obj("rewardMessage"));
+			w.genericMessage.gameObject.SetActive(false);
+
+			// the card detail the reward card opens: its tutorial arrow and its close button
+			var detail = Make.Add<GetCard>("cardDetail").gameObject;
+			detail.GetComponent<GetCard>().tutorialArrow = Make.Add<SpriteRenderer>("detailArrow", detail, 3, 2).gameObject;
+			detail.GetComponent<GetCard>().tutorialArrow.SetActive(false);
+			var close = Make.Add<BackupCloseButton>("closeDetail", detail, 3, 3);
+			Tap(close.gameObject, () =>
+			{
+				close.Close();
+				if (!ServerData.Instance.my_player.questTutDone) w.ShowTapOnMyCard();
+			});
+			detail.SetActive(false);
+			// the card's tap area, on once the card has appeared (artifact cards replace the card object)
+			w.cardObjCollider = Tap(Make.Obj("cardTap", o), () =>
+			{
+				detail.SetActive(true);
+				if (!ServerData.Instance.my_player.questTutDone) w.ShowOpenCardDetail();
+			});
+			w.cardObjCollider.enabled = false;
+			o.SetActive(false);
+			return w;
+		}
+
+		static void Prefabs()
+		{
+			Make.Prefab("Prefabs/artifactCardObj", o => o.AddComponent<SpriteRenderer>().gameObject.AddComponent<CardObj>());
+			Make.Prefab("Prefabs/ParticleSmokeReward", o => Particles(o));
+			Make.Prefab("Prefabs/StartingPointForCardSpread", o => { o.AddComponent<TextMesh>(); o.AddComponent<CardSpread>(); });
+			Make.Prefab("Prefabs/Utilities/GenericMessage", o => Message(o));
+			Make.Prefab("Prefabs/TopBar/TopBar_Canvas", o =>
+			{
+				var bar = o.AddComponent<TopBar_Canvas>();
+				bar.panel = Make.Obj("panel", o);
+				bar.panel.AddComponent<CanvasGroup>();
+				bar.goldText = Make.Text("gold", bar.panel);
+				bar.silverText = Make.Text("silver", bar.panel);
+				bar.energyText = Make.Text("energy", bar.panel);
+				bar.energyTimerText = Make.Text("energyTimer", bar.panel);
+				bar.xpText = Make.Text("xp", bar.panel);
+				bar.blocker = Make.Obj("blocker", o);
+				bar.blocker.SetActive(false);
+
+				var sm = bar.storeMessage = Make.Add<StoreMessage>("StoreMessage", o);
+				sm.text = Make.Text("storeText", sm.gameObject);
+				sm.altText = Make.Text("storeAltText", sm.gameObject);
+				sm.itemImage = Make.Add<Image>("itemImage", sm.gameObject);
+				sm.itemSprites = Array.ConvertAll(Enum.GetNames(typeof(storePackType)), k => Resources.Load<Sprite>("Sprites/Store/" + k));
+				sm.buttonText = Make.Text("storeButtonText", Make.Button("storeButton", sm.gameObject, sm.OnButtonPressStore).gameObject);
+				Make.Button("closeStoreMessage", sm.gameObject, sm.OnButtonPressClose);
+				sm.gameObject.SetActive(false);
+
+				var max = bar.cardMaxWindow = Make.Add<CardMaxWindow>("CardMaxWindow", o);
+				max.messageText = Make.Text("cardMaxText", max.gameObject);
+				Make.Button("cardMaxMyCards", max.gameObject, max.OnButtonPressMyCards);
+				Make.Button("cardMaxClose", max.gameObject, max.OnButtonPressClose);
+				max.gameObject.SetActive(false);
+			});
+		}
+
+		static ParticleSortingFix Particles(GameObject o)
+		{
+			o.AddComponent<ParticleSystem>();
+			o.AddComponent<Renderer>();
+			return o.AddComponent<ParticleSortingFix>();
+		}
+
+		/// <summary>A message box with its text and OK button, every part with a renderer (RewardsPF sets their layers).</summary>
+		static GenericMsgScr Message(GameObject o)
+		{
+			o.AddComponent<SpriteRenderer>();
+			var msg = o.AddComponent<GenericMsgScr>();
+			msg.msgText = Make.TextMesh("msgText", o);
+			msg.msgText.gameObject.AddComponent<Renderer>();
+			msg.okButton = Make.Sprite("okButton", o, 0, -0.8f).gameObject;
+			msg.okText = Make.TextMesh("okText", msg.okButton);
+			msg.okText.gameObject.AddComponent<Renderer>();
+			return msg;
+		}
+
+		static GameObject Button2D(string name, GameObject parent, float x, float y, Action onTap)
+		{
+			var b = Make.Add<SpriteRenderer>(name, parent, x, y).gameObject;
+			if (onTap == null) b.AddComponent<BoxCollider2D>();
+			else Tap(b, onTap);
+			return b;
+		}
+
+		static BoxCollider2D Tap(GameObject o, Action onTap)
+		{
+			o.AddComponent<Tap2D>().onTap = onTap;
+			return o.AddComponent<BoxCollider2D>();
+		}
+	}
+
+	/// <summary>Host side only: what a sprite button's script does in the scene: a touch that ends inside
+	/// the object's BoxCollider2D, while it is on, calls onTap.</summary>
+	public class Tap2D : MonoBehaviour
+	{
+		public Action onTap;
+
+		void Update()
+		{
+			var box = GetComponent<BoxCollider2D>();
+			if (!box.enabled || Input.touchCount == 0 || Input.GetTouch(0).phase != TouchPhase.Ended) return;
+			Vector3 p = Camera.main.ScreenToWorldPoint(Input.mousePosition), s = Vector3.Scale(box.size, transform.lossyScale);
+			if (Math.Abs(p.x - transform.position.x) <= s.x / 2 && Math.Abs(p.y - transform.position.y) <= s.y / 2) onTap();
+		}
+	}
+}
