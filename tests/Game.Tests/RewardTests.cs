@@ -86,10 +86,11 @@ namespace Game.Tests
 		public void ReplayTakesTheEnergyAndReloadsTheRoundElseOpensTheLowEnergyStoreMessage()
 		{
 			var run = new PlayRun("match3").Do("wait 1");
+			var round = M3;
 			EndRound(run, false);
 			run.Do("wait 6", "tap replayBtn", "wait 2");
 			Assert.Equal(4, Me.energy_current);
-			Assert.NotSame(Window, Object.FindObjectOfType(typeof(RewardsPF)));	// the round was loaded again
+			Assert.NotSame(round, M3);	// the round was loaded again
 			Assert.Equal(Values.scenes[Values.scn_match3], Application.loadedLevelName);
 
 			run.Do("wait 1");
