@@ -78,9 +78,9 @@ namespace Play
 			});
 		}
 
-		/// <summary>The reward window RewardsPF.init fills: reward card, currency texts, buttons, particles and
-		/// the "levelUp" show.</summary>
-		static void RewardWindowPrefab()
+		/// <summary>The reward window RewardsPF.init fills (a claim here, a card reward on the home screen):
+		/// reward card, currency texts, buttons, particles and the "levelUp" show.</summary>
+		public static void RewardWindowPrefab()
 		{
 			Make.Prefab("Prefabs/ParticleSmokeReward", root =>
 			{

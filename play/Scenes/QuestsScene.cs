@@ -34,7 +34,7 @@ namespace Play
 				d.cardImage = Make.Add<Image>("cardImage", root);
 				Make.Button("claimButton", root, d.OnButtonPressClaim);
 			});
-			RewardWindow();
+			CollectionScene.RewardWindowPrefab();
 
 			var bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");
 			bar.goldText = Make.Text("goldText", bar.gameObject);
@@ -79,42 +79,6 @@ namespace Play
 			q.clawImage.gameObject.SetActive(false);
 			q.claimButton = Make.Button("claimButton", root, q.OnButtonPressed);
 			Make.Text("Text", q.claimButton.gameObject);
-		}
-
-		/// <summary>The reward window a card reward opens (RewardsPF.init and its drop on the home screen).</summary>
-		static void RewardWindow()
-		{
-			Make.Prefab("Prefabs/ParticleSmokeReward", root => Particles(root));
-			Make.Prefab("Prefabs/RewardWindow", root =>
-			{
-				root.AddComponent<SpriteRenderer>();
-				var w = root.AddComponent<RewardsPF>();
-				w.rewardCard = Make.Add<SpriteRenderer>("rewardCard", root).gameObject.AddComponent<CardObj>();
-				w.cardObjCollider = w.rewardCard.gameObject.AddComponent<BoxCollider2D>();
-				w.cardParticlesTop = Particles(Make.Obj("particlesTop", root));
-				w.cardParticleBottom = Particles(Make.Obj("particlesBottom", root));
-				w.cardGlare = Make.Add<SpriteRenderer>("cardGlare", root);
-				w.silverAmt = Make.TextMesh("silverAmt", root);
-				w.goldAmt = Make.TextMesh("goldAmt", root);
-				w.windowSilver = w.silverAmt.transform;
-				w.windowGold = w.goldAmt.transform;
-				w.replayBtn = Make.Obj("replayBtn", root);
-				w.bMessageButton = Make.Obj("bMessageButton", root);
-				w.myCardButton = Make.Add<BoxCollider2D>("myCardButton", root).gameObject;
-				w.nextButton = Make.Add<BoxCollider2D>("nextButton", root).gameObject;
-				w.speedUpButton = Make.Obj("speedUpButton", root);
-				w.starObjs = new GameObject[0];
-				var levelUp = Make.Add<LevelUp>("levelUp", root);
-				levelUp.glare = Make.Add<SpriteRenderer>("glare", levelUp.gameObject);
-				levelUp.levelText = Make.TextMesh("levelText", levelUp.gameObject);
-			});
-		}
-
-		static ParticleSortingFix Particles(GameObject go)
-		{
-			go.AddComponent<ParticleSystem>();
-			go.AddComponent<Renderer>();
-			return go.AddComponent<ParticleSortingFix>();
 		}
 	}
 }
