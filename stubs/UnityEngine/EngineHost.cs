@@ -203,12 +203,16 @@ namespace UnityEngine
 			Input.EndFrame();
 		}
 
-		// Update and FixedUpdate go to the started, enabled scripts of active objects.
+		// Update and FixedUpdate go to the started, enabled scripts of active objects; as in Unity, a script
+		// turned on during the pass waits for the next frame.
 		private static void SendAll(string message)
 		{
+			List<Component> due = new List<Component>();
 			foreach (GameObject g in objects.ToArray())
 				foreach (Component c in g.components.ToArray())
-					if (c is MonoBehaviour && c.live && c.started && !c.destroyed && g.activeInHierarchy) Lifecycle.Send(c, message);
+					if (c is MonoBehaviour && c.live && c.started && !c.destroyed && g.activeInHierarchy) due.Add(c);
+			foreach (Component c in due)
+				if (c.live && !c.destroyed && c.go.activeInHierarchy) Lifecycle.Send(c, message);
 		}
 
 		private static void LoadLevel()
