@@ -99,7 +99,6 @@ namespace Play
 		void Touch(Vector3 screen, TouchPhase phase)
 		{
 			EngineHost.SetTouch(new Vector2(screen.x, screen.y), phase);
-			EngineHost.SetMouse(screen, phase != TouchPhase.Ended);
 			Frames(1);
 		}
 

@@ -10,8 +10,4 @@ public class OpenCardDetail : MonoBehaviour {
 	public void OpenCardDetailPanel() {
 		cardDetailPanel.SetActive(true);
 	}
-
-	public void CloseCardDetailPanel() {
-		cardDetailPanel.SetActive(false);
-	}
 }

@@ -81,16 +81,6 @@ namespace Parse
 			return Task.FromResult(0);
 		}
 
-		public Task<ParseObject> FetchAsync()
-		{
-			ParseObject stored = ParseStore.Find(ClassName, ObjectId);
-			if (stored == null) return NotFound<ParseObject>();
-			data.Clear();
-			dirty.Clear();
-			Fill(stored);
-			return Task.FromResult(this);
-		}
-
 		internal void Fill(ParseObject stored)
 		{
 			CreatedAt = stored.CreatedAt;

@@ -25,10 +25,6 @@ namespace Parse
 		public ParseQuery<T> WhereEqualTo(string key, object value) { return Where(key, v => Same(v, value)); }
 		public ParseQuery<T> WhereNotEqualTo(string key, object value) { return Where(key, v => !Same(v, value)); }
 		public ParseQuery<T> WhereContainedIn<TIn>(string key, IEnumerable<TIn> values) { return Where(key, v => values.Any(x => Same(v, x))); }
-		public ParseQuery<T> WhereGreaterThan(string key, object value) { return Where(key, v => Order(v, value) > 0); }
-		public ParseQuery<T> WhereGreaterThanOrEqualTo(string key, object value) { return Where(key, v => Order(v, value) >= 0); }
-		public ParseQuery<T> WhereLessThan(string key, object value) { return Where(key, v => Order(v, value) < 0); }
-		public ParseQuery<T> WhereLessThanOrEqualTo(string key, object value) { return Where(key, v => Order(v, value) <= 0); }
 
 		public ParseQuery<T> OrderBy(string key) { return Sorted(key, false, true); }
 		public ParseQuery<T> OrderByDescending(string key) { return Sorted(key, true, true); }
@@ -64,11 +60,6 @@ namespace Parse
 			if (first == null)
 				return Task.FromException<T>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "no results found for query"));
 			return Task.FromResult(first);
-		}
-
-		public Task<T> GetAsync(string objectId)
-		{
-			return WhereEqualTo("objectId", objectId).FirstAsync();
 		}
 
 		public Task<int> CountAsync()

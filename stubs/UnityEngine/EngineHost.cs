@@ -92,11 +92,6 @@ namespace UnityEngine
 			for (int i = 0; i < n; i++) Step();
 		}
 
-		public static void RunSeconds(float s)
-		{
-			RunFrames((int)Math.Ceiling(s / FrameSeconds - 1e-4));
-		}
-
 		// Runs host code that calls into the game (a button press, a test's call) as game code: on the
 		// main loop, messages sent at once, continuations pumped afterwards.
 		public static void Run(Action action)
@@ -147,11 +142,6 @@ namespace UnityEngine
 		public static void ClearTouches()
 		{
 			Input.ClearTouches();
-		}
-
-		public static void SetMouse(Vector3 screenPos, bool down)
-		{
-			Input.SetMouse(screenPos, down);
 		}
 
 		internal static void QueueDestroy(Object obj, float t)

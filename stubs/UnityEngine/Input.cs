@@ -8,11 +8,8 @@ namespace UnityEngine
 	{
 		private static readonly List<Touch> fingers = new List<Touch>();
 		private static Vector3 mouse;
-		private static bool down, wasDown;
 
 		public static int touchCount { get { return fingers.Count; } }
-
-		public static Touch[] touches { get { return fingers.ToArray(); } }
 
 		public static Touch GetTouch(int index)
 		{
@@ -20,21 +17,6 @@ namespace UnityEngine
 		}
 
 		public static Vector3 mousePosition { get { return mouse; } }
-
-		public static bool GetMouseButton(int button)
-		{
-			return button == 0 && down;
-		}
-
-		public static bool GetMouseButtonDown(int button)
-		{
-			return button == 0 && down && !wasDown;
-		}
-
-		public static bool GetMouseButtonUp(int button)
-		{
-			return button == 0 && !down && wasDown;
-		}
 
 		// No key (nor the Android back key, Escape) is pressed by the host.
 		public static bool GetKeyDown(KeyCode key)
@@ -50,25 +32,16 @@ namespace UnityEngine
 			fingers.Clear();
 			fingers.Add(new Touch(screenPos, phase));
 			mouse = screenPos;
-			down = phase != TouchPhase.Ended && phase != TouchPhase.Canceled;
 		}
 
 		internal static void ClearTouches()
 		{
 			fingers.Clear();
-			down = false;
-		}
-
-		internal static void SetMouse(Vector3 screenPos, bool isDown)
-		{
-			mouse = screenPos;
-			down = isDown;
 		}
 
 		// After a frame a touch that began or moved is held still, one that ended is gone.
 		internal static void EndFrame()
 		{
-			wasDown = down;
 			for (int i = fingers.Count - 1; i >= 0; i--)
 			{
 				TouchPhase p = fingers[i].phase;
@@ -81,7 +54,6 @@ namespace UnityEngine
 		{
 			fingers.Clear();
 			mouse = Vector3.zero;
-			down = wasDown = false;
 		}
 	}
 

@@ -110,11 +110,6 @@ namespace UnityEngine
 			SetSiblingIndex(0);
 		}
 
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
 		public Vector3 localPosition
 		{
 			get { return lp; }

@@ -30,11 +30,6 @@ namespace UnityEngine.Events
 		{
 			return listeners.ToArray();
 		}
-
-		public void RemoveAllListeners()
-		{
-			listeners.Clear();
-		}
 	}
 
 	[Serializable]
