@@ -33,8 +33,6 @@ public class CardMeta {
 		isStartingCharacter = ServerData.GetField(p, "isStartingCharacter", false);
 		starterCard = ServerData.GetField(p, "starterCard", false);
 		imageNames = ServerData.GetField(p, "images", new List<string>());
-		if(imageNames.Count == 0)
-			imageNames.Add(objectID + ".png");
 		url = imageUri(0);
 		sprites = new Sprite[imageNames.Count];
 	}

@@ -9,11 +9,8 @@ public class HOScript : MonoBehaviour {
 	public bool found;
 	public int hintLevel;
 
-	private HiddenGame game;
-
 	public void init(HiddenGame game)
 	{
-		this.game = game;
 		found = false;
 		hintLevel = 0;
 	}

@@ -12,8 +12,6 @@ public class StoreServer {
 	public List<string> cardPackRewardIds = new List<string>();
 	public bool hasCardPackRewards;
 
-	// cards in a pack that does not list its cards
-
 	public void LoadStoreData(IEnumerable<ParseObject> packs){
 		storeData.Clear();
 		foreach(ParseObject p in packs){
@@ -23,28 +21,17 @@ public class StoreServer {
 			d.packId = ServerData.GetField(p, "packId", string.Empty);
 			d.packName = ServerData.GetField(p, "packName", string.Empty);
 			d.packDesc = ServerData.GetField(p, "packDesc", string.Empty);
-			d.platform = ServerData.GetField(p, "platform", 0);
-			d.moneyType = ServerData.GetField(p, "moneyType", "USD");
-			d.priceType = (storePriceTypes)Enum.Parse(typeof(storePriceTypes), ServerData.GetField(p, "priceType", "realMoney"));
 			d.price = ServerData.GetField(p, "price", 0f);
 			d.onSale = ServerData.GetField(p, "onSale", false);
-			d.salePrice = ServerData.GetField(p, "salePrice", 0f);
-			d.saleTime = ServerData.GetField(p, "saleTime", DateTime.MinValue);
 			d.saleDesc = ServerData.GetField(p, "saleDesc", string.Empty);
 			d.saleItemValue = ServerData.GetField(p, "saleItemValue", 0);
 			d.itemValue = ServerData.GetField(p, "itemValue", 0);
-			d.isFeatured = ServerData.GetField(p, "isFeatured", false);
 			d.commonPowerUps = ServerData.GetField(p, "commonPowerUps", 0);
 			d.elitePowerUps = ServerData.GetField(p, "elitePowerUps", 0);
 			d.locksInCardPack = ServerData.GetField(p, "locksInCardPack", 0);
 			d.cardIds = ServerData.GetField(p, "cardIds", new List<string>());
 			d.bundleName = ServerData.GetField(p, "bundleName", d.packName);
-			d.imgName = ServerData.GetField(p, "imgName", string.Empty);
-			if(d.imgName != string.Empty)
-				d.imgUri = new Uri(ServerData.imageBaseUrl + d.imgName);
-			d.bonusText = ServerData.GetField(p, "bonusText", string.Empty);
 			d.extraCardPackId = ServerData.GetField(p, "extraCardPackId", string.Empty);
-			d.bestValue = ServerData.GetField(p, "bestValue", false);
 			storeData.Add(d);
 		}
 	}

@@ -11,7 +11,6 @@ public class SubLocationMeta {
 	public int season;
 	public int episode;
 	public int location;
-	public int subLocation;
 	public string season_label;
 	public string locationName;
 	public List<string> opponentMetaIdList;
@@ -32,7 +31,6 @@ public class SubLocationMeta {
 		season = ServerData.GetField(p, "season", 0);
 		episode = ServerData.GetField(p, "episode", 0);
 		location = ServerData.GetField(p, "location", 0);
-		subLocation = ServerData.GetField(p, "subLocation", 0);
 		season_label = ServerData.GetField(p, "season_label", string.Empty);
 		locationName = ServerData.GetField(p, "locationName", string.Empty);
 		opponentMetaIdList = ServerData.GetField(p, "opponentMetaIdList", new List<string>());

@@ -4,12 +4,10 @@ using Parse;
 /// A message shown after a battle; type is a battleMsgType value.
 /// </summary>
 public class battleMessage {
-	public string objectId;
 	public int type;
 	public string message;
 
 	public void loadFromServerObject(ParseObject p){
-		objectId = p.ObjectId;
 		type = ServerData.GetField(p, "type", 0);
 		message = ServerData.GetField(p, "message", string.Empty);
 	}
