@@ -19,11 +19,6 @@ public class Amplitude
 		Record("setUserProperties " + Text(properties));
 	}
 
-	public void logEvent(string eventName)
-	{
-		Record("logEvent " + eventName);
-	}
-
 	public void logEvent(string eventName, IDictionary<string, object> eventProperties)
 	{
 		Record("logEvent " + eventName + " " + Text(eventProperties));

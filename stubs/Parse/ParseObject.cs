@@ -50,12 +50,6 @@ namespace Parse
 			return (T)ConvertTo(data[key], typeof(T));
 		}
 
-		public bool TryGetValue<T>(string key, out T result)
-		{
-			result = ContainsKey(key) ? Get<T>(key) : default(T);
-			return ContainsKey(key);
-		}
-
 		public Task SaveAsync()
 		{
 			ParseObject stored;

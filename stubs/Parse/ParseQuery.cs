@@ -24,7 +24,6 @@ namespace Parse
 
 		public ParseQuery<T> WhereEqualTo(string key, object value) { return Where(key, v => Same(v, value)); }
 		public ParseQuery<T> WhereNotEqualTo(string key, object value) { return Where(key, v => !Same(v, value)); }
-		public ParseQuery<T> WhereContainedIn<TIn>(string key, IEnumerable<TIn> values) { return Where(key, v => values.Any(x => Same(v, x))); }
 
 		public ParseQuery<T> OrderBy(string key) { return Sorted(key, false, true); }
 		public ParseQuery<T> OrderByDescending(string key) { return Sorted(key, true, true); }
@@ -52,14 +51,6 @@ namespace Parse
 		public Task<T> FirstOrDefaultAsync()
 		{
 			return Task.FromResult(Limit(1).Run().FirstOrDefault());
-		}
-
-		public Task<T> FirstAsync()
-		{
-			T first = Limit(1).Run().FirstOrDefault();
-			if (first == null)
-				return Task.FromException<T>(new ParseException(ParseException.ErrorCode.ObjectNotFound, "no results found for query"));
-			return Task.FromResult(first);
 		}
 
 		public Task<int> CountAsync()

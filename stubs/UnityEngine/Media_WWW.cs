@@ -9,7 +9,7 @@ namespace UnityEngine
 {
 	public sealed class WWW
 	{
-		private static readonly HttpClient client = new HttpClient();
+		private static readonly HttpClient client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
 		private readonly byte[] data = new byte[0];
 
 		public string error { get; private set; }

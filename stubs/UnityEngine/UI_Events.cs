@@ -20,11 +20,6 @@ namespace UnityEngine.Events
 			listeners.Add(call);
 		}
 
-		protected void RemoveCall(Delegate call)
-		{
-			listeners.RemoveAll(d => d.Equals(call));
-		}
-
 		// A snapshot, so listeners may add or remove listeners while the event runs.
 		protected Delegate[] Calls()
 		{
@@ -40,11 +35,6 @@ namespace UnityEngine.Events
 			AddCall(call);
 		}
 
-		public void RemoveListener(UnityAction call)
-		{
-			RemoveCall(call);
-		}
-
 		public void Invoke()
 		{
 			foreach (Delegate d in Calls()) ((UnityAction)d)();
@@ -57,11 +47,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			AddCall(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			RemoveCall(call);
 		}
 
 		public void Invoke(T0 arg0)

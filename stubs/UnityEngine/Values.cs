@@ -164,7 +164,5 @@ namespace UnityEngine
 	{
 		public static int Abs(int value) { return Math.Abs(value); }
 		public static int Min(int a, int b) { return Math.Min(a, b); }
-		public static int Max(int a, int b) { return Math.Max(a, b); }
-		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
 	}
 }
