@@ -50,6 +50,19 @@ namespace Play
 			return sr;
 		}
 
+		/// <summary>A message box (GenericMsgScr) with its text and a tappable OK button, closed until init.</summary>
+		public static GenericMsgScr OkMessage(string name)
+		{
+			var msg = Add<GenericMsgScr>(name, null, 0, 1);
+			msg.msgText = TextMesh("MessageText", msg.gameObject);
+			var ok = Sprite("OkButton", msg.gameObject, 0, -1.2f);
+			ok.GetComponent<BoxCollider>().size = new Vector3(2, 1, 1);
+			msg.okButton = ok.gameObject;
+			msg.okText = TextMesh("OkText", ok.gameObject);
+			msg.gameObject.SetActive(false);
+			return msg;
+		}
+
 		public static Camera Camera()
 		{
 			var c = Add<Camera>("Main Camera", null, 0, 0);

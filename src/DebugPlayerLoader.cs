@@ -1,6 +1,9 @@
 using UnityEngine;
 using UnityEngine.UI;
+using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Parse;
 
 /// <summary>
@@ -18,28 +21,10 @@ public class DebugPlayerLoader : MonoBehaviour {
 	public GameObject buttonTemplate;
 
 	void Start () {
-		StartCoroutine(LoadPlayers());
-	}
-
-	IEnumerator LoadPlayers() {
-		var task = ParseObject.GetQuery("player").FindAsync();
-		while(!task.IsCompleted)
-			yield return null;
-		if(!sUtil.isNotParseError(task))
-			yield break;
-
-		int count = 0;
-		foreach(ParseObject p in task.Result)
-		{
-			DebugPlayerData data = new DebugPlayerData();
-			data.parent = this;
+		StartCoroutine(ListButtons(ParseObject.GetQuery("player").FindAsync(), playerPanel, (p, data) => {
 			data.isPlayer = true;
-			data.id = p.ObjectId;
 			data.name = p.Get<string>("username");
-			CreateButton(playerPanel, data);
-			count++;
-		}
-		DebugOutput(count + " players");
+		}, " players"));
 	}
 
 	public void SelectPlayer(string id, string name, string deviceId) {
@@ -47,12 +32,17 @@ public class DebugPlayerLoader : MonoBehaviour {
 		ServerData.Instance.LoadPlayer();
 		foreach(Transform child in cardPanel)
 			Destroy(child.gameObject);
-		StartCoroutine(LoadCards(id, name));
+		var cards = ParseObject.GetQuery("playerCard")
+			.WhereEqualTo("playerId", ParseObject.CreateWithoutData("player", id)).FindAsync();
+		StartCoroutine(ListButtons(cards, cardPanel, (p, data) => {
+			data.isPlayerCard = true;
+			data.cardId = ServerData.Instance.cardsMetaList[sUtil.getParsePointerId(p, "cardMetaId")];
+			data.name = data.cardId.name;
+		}, " cards of " + name));
 	}
 
-	IEnumerator LoadCards(string playerId, string playerName) {
-		var task = ParseObject.GetQuery("playerCard")
-			.WhereEqualTo("playerId", ParseObject.CreateWithoutData("player", playerId)).FindAsync();
+	// One button per record the query finds, filled in by fill; then the count goes to the output.
+	IEnumerator ListButtons(Task<IEnumerable<ParseObject>> task, Transform panel, Action<ParseObject, DebugPlayerData> fill, string what) {
 		while(!task.IsCompleted)
 			yield return null;
 		if(!sUtil.isNotParseError(task))
@@ -63,14 +53,12 @@ public class DebugPlayerLoader : MonoBehaviour {
 		{
 			DebugPlayerData data = new DebugPlayerData();
 			data.parent = this;
-			data.isPlayerCard = true;
 			data.id = p.ObjectId;
-			data.cardId = ServerData.Instance.cardsMetaList[sUtil.getParsePointerId(p, "cardMetaId")];
-			data.name = data.cardId.name;
-			CreateButton(cardPanel, data);
+			fill(p, data);
+			CreateButton(panel, data);
 			count++;
 		}
-		DebugOutput(count + " cards of " + playerName);
+		DebugOutput(count + what);
 	}
 
 	void CreateButton(Transform panel, DebugPlayerData data) {

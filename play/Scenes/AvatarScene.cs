@@ -85,13 +85,7 @@ namespace Play
 			ca.loadWindow = Make.Add<Image>("LoadWindow", canvas).gameObject;
 			Make.Text("LoadText", ca.loadWindow, "Loading...");
 
-			var msg = Make.Add<GenericMsgScr>("TutorialMessage", null, 0, 1);
-			msg.msgText = Make.TextMesh("MessageText", msg.gameObject);
-			var ok = Make.Sprite("OkButton", msg.gameObject, 0, -1.2f);
-			ok.GetComponent<BoxCollider>().size = new Vector3(2, 1, 1);
-			msg.okButton = ok.gameObject;
-			msg.okText = Make.TextMesh("OkText", ok.gameObject);
-			msg.gameObject.SetActive(false);
+			var msg = Make.OkMessage("TutorialMessage");
 			ca.tutorialMsg = msg;
 		}
 

@@ -29,20 +29,11 @@ namespace Play
 		{
 			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
 			Make.Camera();
-			Make.Prefab("Prefabs/unibillObject", root => root.AddComponent<uniBillData>());
-			EngineHost.Run(() => uniBillData.Instance.InitUnibill());
+			StoreScene.StartBilling();
 			Make.Prefab("Prefabs/Store/CardPack_Panel_new", Panel);
 
-			TopBar_Canvas bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");
+			TopBar_Canvas bar = StoreScene.TopBar();
 			GameObject b = bar.gameObject;
-			bar.goldText = Make.Text("Gold", b);
-			bar.silverText = Make.Text("Silver", b);
-			bar.energyText = Make.Text("Energy", b);
-			bar.energyTimerText = Make.Text("EnergyTimer", b);
-			bar.xpText = Make.Text("XP", b);
-			bar.messagePanel = Make.Obj("MessagePanel", b);
-			bar.messageText = Make.Text("MessageText", bar.messagePanel);
-			bar.messagePanel.SetActive(false);
 			CardMaxWindow max = bar.cardMaxWindow = Make.Add<CardMaxWindow>("CardMaxWindow", b);
 			max.messageText = Make.Text("CardMaxText", max.gameObject);
 			Make.Button("CardMaxMyCards", max.gameObject, max.OnButtonPressMyCards);

@@ -12,13 +12,7 @@ namespace Play
 		{
 			Make.Camera();
 
-			var msg = Make.Add<GenericMsgScr>("GenericMessage", null, 0, 1);
-			msg.msgText = Make.TextMesh("MessageText", msg.gameObject);
-			var ok = Make.Sprite("OkButton", msg.gameObject, 0, -1.2f);
-			ok.GetComponent<BoxCollider>().size = new Vector3(2, 1, 1);
-			msg.okButton = ok.gameObject;
-			msg.okText = Make.TextMesh("OkText", ok.gameObject);
-			msg.gameObject.SetActive(false);
+			var msg = Make.OkMessage("GenericMessage");
 
 			var arrow = Make.Sprite("Arrow").gameObject.AddComponent<arrowBounce>();
 			arrow.gameObject.SetActive(false);

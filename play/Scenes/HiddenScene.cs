@@ -20,8 +20,7 @@ namespace Play
 			// kept from the earlier scenes of the game: music, sound, billing
 			if (GameObject.Find("musicObj") == null) { var mo = Make.Obj("musicObj"); mo.AddComponent<AudioSource>(); mo.AddComponent<GameMusic>(); }
 			if (GameObject.Find("soundObj") == null) { var so = Make.Obj("soundObj"); so.AddComponent<AudioSource>(); so.AddComponent<GameSound>(); Object.DontDestroyOnLoad(so); }
-			Make.Prefab("Prefabs/unibillObject", root => root.AddComponent<uniBillData>());
-			EngineHost.Run(() => uniBillData.Instance.InitUnibill());
+			StoreScene.StartBilling();
 
 			var g = Make.Add<HiddenGame>("HiddenGame");
 			g.BG = Make.Add<SpriteRenderer>("BG", null, 0, 0.5f);

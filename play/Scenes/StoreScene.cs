@@ -11,12 +11,16 @@ namespace Play
 	[Scene("store")]
 	public static class StoreScene
 	{
-		public static void Build(Host host)
+		/// <summary>Billing started as the game's start-up starts it.</summary>
+		public static void StartBilling()
 		{
-			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
 			Make.Prefab("Prefabs/unibillObject", root => root.AddComponent<uniBillData>());
 			EngineHost.Run(() => uniBillData.Instance.InitUnibill());
+		}
 
+		/// <summary>The home screen's top bar: currency texts, blocker and message panel.</summary>
+		public static TopBar_Canvas TopBar()
+		{
 			TopBar_Canvas bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");
 			GameObject b = bar.gameObject;
 			bar.goldText = Make.Text("Gold", b);
@@ -30,6 +34,15 @@ namespace Play
 			bar.messageText = Make.Text("MessageText", bar.messagePanel);
 			Make.Button("CloseMessage", bar.messagePanel, bar.OnButtonPressCloseMessage);
 			bar.messagePanel.SetActive(false);
+			return bar;
+		}
+
+		public static void Build(Host host)
+		{
+			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
+			StartBilling();
+			TopBar_Canvas bar = TopBar();
+			GameObject b = bar.gameObject;
 
 			StoreMessage sm = Make.Add<StoreMessage>("StoreMessage", b);
 			bar.storeMessage = sm;
