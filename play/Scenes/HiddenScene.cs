@@ -16,11 +16,7 @@ namespace Play
 			Prefabs();
 			PlayerData me = ServerData.Instance.my_player;
 			me.seasonIdx = 1; me.episodeIdx = 2; me.locationIdx = 1; me.subLocationIdx = 0;
-			EngineHost.Run(() => me.saveOrCreatePlayerQuestDataOnStart(ServerData.Instance.getCurSubLocation().questMapObjectId));
-			// kept from the earlier scenes of the game: music, sound, billing
-			if (GameObject.Find("musicObj") == null) { var mo = Make.Obj("musicObj"); mo.AddComponent<AudioSource>(); mo.AddComponent<GameMusic>(); }
-			if (GameObject.Find("soundObj") == null) { var so = Make.Obj("soundObj"); so.AddComponent<AudioSource>(); so.AddComponent<GameSound>(); Object.DontDestroyOnLoad(so); }
-			StoreScene.StartBilling();
+			Match3Scene.RoundStart();
 
 			var g = Make.Add<HiddenGame>("HiddenGame");
 			g.BG = Make.Add<SpriteRenderer>("BG", null, 0, 0.5f);

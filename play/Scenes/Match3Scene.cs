@@ -4,7 +4,8 @@ using UnityEngine.UI;
 namespace Play
 {
 	/// <summary>The match-3 battle: the 6x6 board, the user's card against two opponents, the tutorial's
-	/// message box and arrows, the reward window, the power-up menu and the prefabs Match3Mode loads.</summary>
+	/// message box and arrows, the reward window, the power-up menu and the prefabs Match3Mode loads; what the round
+	/// finds on start (music, sound, billing and the quest record).</summary>
 	[Scene("match3", "Match3")]
 	public static class Match3Scene
 	{
@@ -13,9 +14,7 @@ namespace Play
 			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_match3]);
 			Make.Camera();
 			Prefabs();
-			// kept from the earlier scenes of the game
-			if (GameObject.Find("musicObj") == null) { var mo = Make.Obj("musicObj"); mo.AddComponent<AudioSource>(); mo.AddComponent<GameMusic>(); }
-			if (GameObject.Find("soundObj") == null) { var so = Make.Obj("soundObj"); so.AddComponent<AudioSource>(); so.AddComponent<GameSound>(); Object.DontDestroyOnLoad(so); }
+			RoundStart();
 
 			var m3 = Make.Add<Match3Mode>("Match3Mode");
 			m3.startPos = Make.Obj("startPos", null, -2.25f, 2.25f);
@@ -56,6 +55,16 @@ namespace Play
 			m3.rewardWindow = RewardWindowParts.Build();	// the reward window, "levelUp" and their prefabs
 
 			PowerUpParts.Build(m3);	// the power-up menu, its list window and offer
+		}
+
+		/// <summary>What a round finds on start: music, sound and billing kept from the earlier scenes of the game,
+		/// and the quest record of the player's sub-location, made as the quest list makes it before it loads a round.</summary>
+		public static void RoundStart()
+		{
+			if (GameObject.Find("musicObj") == null) { var mo = Make.Obj("musicObj"); mo.AddComponent<AudioSource>(); mo.AddComponent<GameMusic>(); }
+			if (GameObject.Find("soundObj") == null) { var so = Make.Obj("soundObj"); so.AddComponent<AudioSource>(); so.AddComponent<GameSound>(); Object.DontDestroyOnLoad(so); }
+			StoreScene.StartBilling();
+			EngineHost.Run(() => ServerData.Instance.my_player.saveOrCreatePlayerQuestDataOnStart(ServerData.Instance.getCurSubLocation().questMapObjectId));
 		}
 
 		static void Prefabs()

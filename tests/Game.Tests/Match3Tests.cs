@@ -90,27 +90,31 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void RoundPlayedToAWinSavesTheQuestAndOpensTheRewardWindow()
+		public void RoundPlayedToAWinOnANewSubLocationSavesItsQuestAndOpensTheRewardWindow()
 		{
-			var run = Start();
+			var run = new PlayRun("match3");
+			Me.episodeIdx = 2;	// Mountain Pass (qm1d), never played: the round makes its record
+			EngineHost.Run(() => Util.loadScene("Match3"));
+			run.Do("frames 1", "wait 1");
+			Settle(run);
 			int silver = Me.silver, gold = Me.gold, xp = Me.xp, cards = ParseStore.All("playerCard").Count;
 			MatchQuestsToday();
-			Me.questsDict["qm1a"].rewardsArray.RemoveAt(1);	// one card of qm1a's list still to win
 			Assert.Equal(36, Board.Cast<ItemScript>().Count(s => s != null));
-			Assert.Equal(2, Enemies.Select(e => e.cardMeta.objectID).Distinct().Intersect(new[] { "cmGoblin", "cmWraith", "cmDrake" }).Count());
+			Assert.Equal(2, Enemies.Select(e => e.cardMeta.objectID).Distinct().Intersect(new[] { "cmDrake", "cmGoblin", "cmLich" }).Count());
 
 			PlayToWin(run);
 			Assert.True(M3.youWin.enabled && !M3.youLose.enabled && M3.userCard.health > 0);
 			run.Do("wait 12", "show");
 
-			// rewards of qm1a: 100 silver, 1 gold, 30 xp and the next card of its list
-			Assert.Equal(3, Quest.Get<int>("numWins"));
-			Assert.Equal(new[] { "caAmulet", "cmGoblin" }, Quest.Get<IList<string>>("rewardsArray"));
-			Assert.Equal("cmGoblin", M3.rewardWindow.rewardCard.cardMeta.objectID);
+			// rewards of qm1d: 180 silver, 2 gold, 45 xp and the card of its list
+			var quest = ParseStore.All("playerQuest").Single(q => q.Get<ParseObject>("questMapId").ObjectId == "qm1d");
+			Assert.Equal(1, quest.Get<int>("numWins"));
+			Assert.Equal(new[] { "cmDrake" }, quest.Get<IList<string>>("rewardsArray"));
+			Assert.Equal("cmDrake", M3.rewardWindow.rewardCard.cardMeta.objectID);
 			Assert.Equal(cards + 1, ParseStore.All("playerCard").Count);
-			Assert.Equal(new[] { silver + 100, gold + 1, xp + 30 }, new[] { Me.silver, Me.gold, Me.xp });
-			Assert.Contains("silverAmt: 100", run.Output.ToString());
-			Assert.Contains("goldAmt: 1", run.Output.ToString());
+			Assert.Equal(new[] { silver + 180, gold + 2, xp + 45 }, new[] { Me.silver, Me.gold, Me.xp });
+			Assert.Contains("silverAmt: 180", run.Output.ToString());
+			Assert.Contains("goldAmt: 2", run.Output.ToString());
 			Assert.Equal("You Win", M3.rewardWindow.congratsText.text);
 			Assert.Equal(new[] { 1, 1 }, Me.dailyQuestProgress);	// played, won
 		}

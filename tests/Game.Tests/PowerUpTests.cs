@@ -64,6 +64,13 @@ namespace Game.Tests
 			Assert.Equal(0, Field<int>("gameState"));
 			Assert.Equal(new[] { 2, 1, 1, 0 }, Saved("m3CommonPowerUps"));
 			Assert.Equal(0, Me.dailyQuestProgress[0]);
+
+			// Buy goes to billing, which answers unpaid: the attempt is saved and the counts stay
+			run.Do("press buyButton", "frames 3");
+			var h = ParseStore.All("purchaseHistory").Single();
+			Assert.Equal(offer.priceText.text, "$" + ServerData.Instance.store.storeData.Find(d => d.packId == h.Get<string>("packId")).price);
+			Assert.False(h.Get<bool>("purchased"));
+			Assert.Equal(new[] { 2, 1, 1, 0 }, Saved("m3CommonPowerUps"));
 		}
 
 		[Fact]
