@@ -4,28 +4,12 @@ using UnityEngine.UI;
 namespace Play
 {
 	/// <summary>The home screen (HomeScreenManager with its mainPanel, the top bar with its inventory-full window)
-	/// with billing started and the card pack panel prefab registered; then a pack of the store data is opened as
-	/// the store does once it is bought: the pack's rewards from the store server, then CardPackPanel.Init.</summary>
+	/// with billing started and the card pack panel prefab registered; its featured offer buys the featured pack,
+	/// whose completed purchase opens the card pack panel.</summary>
 	[Scene("cardpack")]
 	public static class CardPackScene
 	{
-		public const string PackId = "cardpack_basic";
-
 		public static void Build(Host host)
-		{
-			Home();
-			StoreData pack = ServerData.Instance.store.storeData.Find(d => d.packId == PackId);
-			EngineHost.Run(() => ServerData.Instance.store.GetCardPackRewards(pack.packId, ServerData.Instance.my_player.playerObjectId));
-			EngineHost.Run(() =>
-			{
-				GameObject window = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Store/CardPack_Panel_new")) as GameObject;
-				window.transform.SetParent(((HomeScreenManager)Object.FindObjectOfType(typeof(HomeScreenManager))).mainPanel.transform, false);
-				window.GetComponent<CardPackPanel>().Init(ServerData.Instance.store.cardPackRewardIds, pack.commonPowerUps, pack.elitePowerUps, pack.locksInCardPack);
-			});
-		}
-
-		/// <summary>The home screen as it stands before a pack is opened; its featured offer buys the featured pack.</summary>
-		public static void Home()
 		{
 			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
 			Make.Camera();
@@ -83,12 +67,5 @@ namespace Play
 			Make.Text("LockCount", p.lockPanel);
 			p.lockPanel.SetActive(false);
 		}
-	}
-
-	/// <summary>The same home screen with no pack open: the featured offer's purchase opens one.</summary>
-	[Scene("cardpackhome")]
-	public static class CardPackHomeScene
-	{
-		public static void Build(Host host) { CardPackScene.Home(); }
 	}
 }

@@ -13,17 +13,23 @@ namespace Game.Tests
 
 		static CardPackPanel Panel() { return (CardPackPanel)Object.FindObjectOfType(typeof(CardPackPanel)); }
 
+		// The home screen's featured offer, bought: billing's test switch answers it paid.
+		static void Buy(PlayRun run)
+		{
+			Unibiller.TestPurchasesSucceed = true;
+			try { run.Do("press FeaturedOffer", "frames 3"); }
+			finally { Unibiller.TestPurchasesSucceed = false; }
+		}
+
 		[Fact]
 		public void PaidFeaturedPackDealsItsCardsPowerUpsAndLockRevealsThemAndClaimCloses()
 		{
-			var run = new PlayRun("cardpackhome").Do("frames 1");
+			var run = new PlayRun("cardpack").Do("frames 1");
 			PlayerData me = ServerData.Instance.my_player;
 			var common = new List<int>(me.m3CommonPowerUps);
 			var elite = new List<int>(me.m3ElitePowerUps);
 			int cards = me.GetCardTotal(), records = ParseStore.All("playerCard").Count();
-			Unibiller.TestPurchasesSucceed = true;
-			try { run.Do("press FeaturedOffer", "frames 3"); }
-			finally { Unibiller.TestPurchasesSucceed = false; }
+			Buy(run);
 
 			CardPackPanel panel = Panel();
 			Assert.Same(GameObject.Find("Canvas").transform, panel.transform.parent);
@@ -66,7 +72,9 @@ namespace Game.Tests
 		[InlineData(true, "RevealClaim", "HomeScreen")]
 		public void PastTheInventoryTheButtonsOpenTheFullWindowInstead(bool full, string button, string level)
 		{
-			var run = new PlayRun("cardpack").Do("frames 1", "press RevealClaim", "wait 1");
+			var run = new PlayRun("cardpack").Do("frames 1");
+			Buy(run);
+			run.Do("press RevealClaim", "wait 1");
 			int was = Values.maximumInventory;
 			Values.maximumInventory = full ? 13 : 14; // the player holds 10 cards and the pack's 4
 			try { run.Do("press " + button, "frames 1"); }
