@@ -125,6 +125,7 @@ namespace Play
 		public void Press(string name)
 		{
 			var button = Active(name).GetComponent<Button>();
+			if (button == null) throw new ArgumentException(name + " has no button");
 			if (!button.enabled || !button.interactable) throw new ArgumentException(name + " is not interactable");
 			EngineHost.Run(() => button.onClick.Invoke());
 			Frames(1);

@@ -14,7 +14,7 @@ namespace Play
 			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_cardCollection]);
 			Make.Camera();
 			RowPrefab();
-			RewardWindowPrefab();
+			RewardWindowParts.Prefab();
 
 			var canvas = Make.Obj("Canvas");
 			canvas.AddComponent<Canvas>();
@@ -76,52 +76,6 @@ namespace Play
 				row.subMenuPanel.transform.GetChild(2).gameObject.SetActive(false);
 				row.subMenuPanel.SetActive(false);
 			});
-		}
-
-		/// <summary>The reward window RewardsPF.init fills (a claim here, a card reward on the home screen):
-		/// reward card, currency texts, buttons, particles and the "levelUp" show.</summary>
-		public static void RewardWindowPrefab()
-		{
-			Make.Prefab("Prefabs/ParticleSmokeReward", root =>
-			{
-				root.AddComponent<ParticleSystem>();
-				root.AddComponent<Renderer>();
-				root.AddComponent<ParticleSortingFix>();
-			});
-			Make.Prefab("Prefabs/RewardWindow", root =>
-			{
-				root.AddComponent<SpriteRenderer>();
-				var w = root.AddComponent<RewardsPF>();
-				w.rewardCard = Make.Add<SpriteRenderer>("rewardCard", root).gameObject.AddComponent<CardObj>();
-				w.cardObjCollider = w.rewardCard.gameObject.AddComponent<BoxCollider2D>();
-				w.cardParticlesTop = Particles("particlesTop", root);
-				w.cardParticleBottom = Particles("particlesBottom", root);
-				w.cardGlare = Make.Add<SpriteRenderer>("cardGlare", root);
-				w.silverAmt = Make.TextMesh("silverAmt", root);
-				w.goldAmt = Make.TextMesh("goldAmt", root);
-				w.congratsText = Make.TextMesh("congratsText", root);
-				w.windowSilver = w.silverAmt.transform;
-				w.windowGold = w.goldAmt.transform;
-				w.replayBtn = Make.Obj("replayBtn", root);
-				w.bMessageButton = Make.Obj("bMessageButton", root);
-				w.nextButton = Make.Obj("nextButton", root);
-				w.nextButton.AddComponent<BoxCollider2D>();
-				w.speedUpButton = Make.Obj("speedUpButton", root);
-				w.myCardButton = Make.Obj("myCardButton", root);
-				w.myCardButton.AddComponent<BoxCollider2D>();
-				w.starObjs = new GameObject[0];
-				var levelUp = Make.Add<LevelUp>("levelUp", root);
-				levelUp.glare = Make.Add<SpriteRenderer>("glare", levelUp.gameObject);
-				levelUp.levelText = Make.TextMesh("levelText", levelUp.gameObject);
-			});
-		}
-
-		static ParticleSortingFix Particles(string name, GameObject parent)
-		{
-			var p = Make.Add<ParticleSortingFix>(name, parent);
-			p.gameObject.AddComponent<ParticleSystem>();
-			p.gameObject.AddComponent<Renderer>();
-			return p;
 		}
 	}
 }

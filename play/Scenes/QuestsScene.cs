@@ -34,7 +34,7 @@ namespace Play
 				d.cardImage = Make.Add<Image>("cardImage", root);
 				Make.Button("claimButton", root, d.OnButtonPressClaim);
 			});
-			CollectionScene.RewardWindowPrefab();
+			RewardWindowParts.Prefab();
 
 			var bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");
 			bar.goldText = Make.Text("goldText", bar.gameObject);

@@ -4,21 +4,39 @@ using UnityEngine.UI;
 
 namespace Play
 {
-	/// <summary>The reward window of the round scenes (match3, hidden): the window with its card, texts,
-	/// stars and sprite buttons, its tutorial message and arrow, the card detail (GetCard) its card opens,
-	/// the "levelUp" object, and the prefabs RewardsPF loads. The scene builds its own "backBtn".</summary>
+	/// <summary>The reward window: RewardsPF with its card, texts, stars and sprite buttons, its tutorial message
+	/// and arrow, the card detail (GetCard) its card opens and the "levelUp" show, built once as the prefab
+	/// "Prefabs/RewardWindow" that the collections and home screens load and the rounds (match3, hidden) hold a
+	/// copy of; and the prefabs RewardsPF loads. A round scene builds its own "backBtn".</summary>
 	public static class RewardWindowParts
 	{
-		/// <summary>Builds the parts and registers the prefabs; the window stays closed until RewardsPF.init.</summary>
-		public static RewardsPF Build()
+		/// <summary>Registers the reward window and the prefabs it loads.</summary>
+		public static void Prefab()
 		{
 			Prefabs();
-			var levelUp = Make.Add<LevelUp>("levelUp");
+			Make.Prefab("Prefabs/RewardWindow", Window);
+		}
+
+		/// <summary>A round's reward window, closed until RewardsPF.init.</summary>
+		public static RewardsPF Build()
+		{
+			Prefab();
+			var o = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/RewardWindow"));
+			o.name = "rewardWindow";
+			o.SetActive(false);
+			return o.GetComponent<RewardsPF>();
+		}
+
+		static void Window(GameObject o)
+		{
+			o.AddComponent<SpriteRenderer>();
+			var w = o.AddComponent<RewardsPF>();
+			var taps = o.AddComponent<RewardWindowTaps>();
+			taps.window = w;
+			var levelUp = Make.Add<LevelUp>("levelUp", o);
 			levelUp.glare = Make.Add<SpriteRenderer>("glare", levelUp.gameObject);
 			levelUp.levelText = Make.TextMesh("levelText", levelUp.gameObject);
 
-			var o = Make.Add<SpriteRenderer>("rewardWindow").gameObject;
-			var w = o.AddComponent<RewardsPF>();
 			w.bragMessage = "I just won a new card!";
 			w.rewardCard = Make.Add<SpriteRenderer>("rewardCard", o).gameObject.AddComponent<CardObj>();
 			w.cardParticlesTop = Particles(Make.Obj("particlesTop", o));
@@ -34,12 +52,11 @@ namespace Play
 			w.nextButton = Button2D("nextButton", o, 1, -2, w.CloseRewardsWindow);
 			w.speedUpButton = Button2D("speedUpButton", o, 0, -2, null);
 			Make.TextMesh("speedUpText", w.speedUpButton);
-			w.myCardButton = Button2D("myCardButton", o, -2, -2, () => Util.loadScene(Values.scenes[Values.scn_deckBuilder]));
+			w.myCardButton = Button2D("myCardButton", o, -2, -2, taps.MyCards);
 			w.myCardButton.AddComponent<RewardMyCardButton>();
 			w.bMessageButton = Button2D("bMessageButton", o, 2, -2, null);
 			w.facebookButton = Button2D("facebookButton", o, -3, -2, null);
-			w.twitterButton = Button2D("twitterButton", o, 3, -2,
-				() => TwitterUtil.PostImageToTwitter(w.rewardCard.GetComponent<SpriteRenderer>().sprite, w.bragMessage));
+			w.twitterButton = Button2D("twitterButton", o, 3, -2, taps.Brag);
 			w.twitterButton.AddComponent<TwitterUtil>();
 			var stars = Make.Obj("stars", o, 0, 1.5f);
 			w.starObjs = new GameObject[3];
@@ -47,29 +64,19 @@ namespace Play
 			w.tutorialArrow = Make.Add<arrowBounce>("rewardArrow", o);
 			w.tutorialArrow.gameObject.AddComponent<SpriteRenderer>();
 			w.tutorialArrow.gameObject.SetActive(false);
-			w.genericMessage = Message(Make.Obj("rewardMessage"));
+			w.genericMessage = Message(Make.Obj("rewardMessage", o));
 			w.genericMessage.gameObject.SetActive(false);
 
 			// the card detail the reward card opens: its tutorial arrow and its close button
-			var detail = Make.Add<GetCard>("cardDetail").gameObject;
-			detail.GetComponent<GetCard>().tutorialArrow = Make.Add<SpriteRenderer>("detailArrow", detail, 3, 2).gameObject;
-			detail.GetComponent<GetCard>().tutorialArrow.SetActive(false);
-			var close = Make.Add<BackupCloseButton>("closeDetail", detail, 3, 3);
-			Tap(close.gameObject, () =>
-			{
-				close.Close();
-				if (!ServerData.Instance.my_player.questTutDone) w.ShowTapOnMyCard();
-			});
-			detail.SetActive(false);
+			taps.detail = Make.Add<GetCard>("cardDetail", o).gameObject;
+			taps.detail.GetComponent<GetCard>().tutorialArrow = Make.Add<SpriteRenderer>("detailArrow", taps.detail, 3, 2).gameObject;
+			taps.detail.GetComponent<GetCard>().tutorialArrow.SetActive(false);
+			taps.close = Make.Add<BackupCloseButton>("closeDetail", taps.detail, 3, 3);
+			Tap(taps.close.gameObject, taps.CloseDetail);
+			taps.detail.SetActive(false);
 			// the card's tap area, on once the card has appeared (artifact cards replace the card object)
-			w.cardObjCollider = Tap(Make.Obj("cardTap", o), () =>
-			{
-				detail.SetActive(true);
-				if (!ServerData.Instance.my_player.questTutDone) w.ShowOpenCardDetail();
-			});
+			w.cardObjCollider = Tap(Make.Obj("cardTap", o), taps.OpenDetail);
 			w.cardObjCollider.enabled = false;
-			o.SetActive(false);
-			return w;
 		}
 
 		static void Prefabs()
@@ -141,6 +148,31 @@ namespace Play
 			o.AddComponent<Tap2D>().onTap = onTap;
 			return o.AddComponent<BoxCollider2D>();
 		}
+	}
+
+	/// <summary>Host side only: what the reward window's sprite buttons and card do in the scene, as methods of the
+	/// window so that a copy of it calls its own parts.</summary>
+	public class RewardWindowTaps : MonoBehaviour
+	{
+		public RewardsPF window;
+		public GameObject detail;
+		public BackupCloseButton close;
+
+		public void OpenDetail()
+		{
+			detail.SetActive(true);
+			if (!ServerData.Instance.my_player.questTutDone) window.ShowOpenCardDetail();
+		}
+
+		public void CloseDetail()
+		{
+			close.Close();
+			if (!ServerData.Instance.my_player.questTutDone) window.ShowTapOnMyCard();
+		}
+
+		public void MyCards() { Util.loadScene(Values.scenes[Values.scn_deckBuilder]); }
+
+		public void Brag() { TwitterUtil.PostImageToTwitter(window.rewardCard.GetComponent<SpriteRenderer>().sprite, window.bragMessage); }
 	}
 
 	/// <summary>Host side only: what a sprite button's script does in the scene: a touch that ends inside

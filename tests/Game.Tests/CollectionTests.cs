@@ -61,6 +61,12 @@ namespace Game.Tests
 			Assert.Equal("ccFirst", saved.Get<ParseObject>("card_collectionId").ObjectId);
 			Assert.Equal(me.playerObjectId, saved.Get<ParseObject>("playerId").ObjectId);
 			Assert.Equal(gold + 10, ParseStore.All("player").Single().Get<int>("gold"));
+
+			// the reward window counts up and its next button closes it and takes the blocker down
+			Assert.True(GameObject.Find("blocker").activeSelf);
+			run.Do("wait 12", "tap nextButton", "wait 3");
+			Assert.Null(GameObject.Find("rewardWindow"));
+			Assert.Null(GameObject.Find("blocker"));
 		}
 
 		[Fact]
