@@ -53,8 +53,10 @@ namespace Game.Tests
 			string clock = Shown("timeMesh");
 			run.Do("tap hintBtn");	// costs 10 s and rings the first unfound item
 			Assert.Equal(1, GameObject.Find("2").GetComponent<HOScript>().hintLevel);
-			Assert.NotNull(GameObject.Find("hintArea"));
 			Assert.Equal(int.Parse(clock.Substring(3)) - 10, int.Parse(Shown("timeMesh").Substring(3)));
+			run.Do("wait 1");	// the circle pops in around the item
+			Bounds area = GameObject.Find("hintArea").GetComponent<SpriteRenderer>().bounds, item = GameObject.Find("2").renderer.bounds;
+			Assert.True(area.min.x <= item.min.x && area.min.y <= item.min.y && item.max.x <= area.max.x && item.max.y <= area.max.y);
 
 			run.Do("tap 2", "tap 3", "tap 4", "tap 5", "tap 6", "frames 2");
 			Assert.Equal("You Win!", Shown("gameStatus"));
