@@ -11,24 +11,9 @@ namespace Play
 	{
 		public static void Build(Host host)
 		{
-			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
-			Make.Camera();
+			HomeScreenManager home = QuestsScene.Home();
 			StoreScene.StartBilling();
 			Make.Prefab("Prefabs/Store/CardPack_Panel_new", Panel);
-
-			TopBar_Canvas bar = StoreScene.TopBar();
-			GameObject b = bar.gameObject;
-			CardMaxWindow max = bar.cardMaxWindow = Make.Add<CardMaxWindow>("CardMaxWindow", b);
-			max.messageText = Make.Text("CardMaxText", max.gameObject);
-			Make.Button("CardMaxMyCards", max.gameObject, max.OnButtonPressMyCards);
-			Make.Button("CardMaxClose", max.gameObject, max.OnButtonPressClose);
-			max.gameObject.SetActive(false);
-
-			HomeScreenManager home = Make.Add<HomeScreenManager>("HomeScreen");
-			home.topBar = bar;
-			home.mainPanel = Make.Add<Canvas>("Canvas").gameObject;
-			home.blocker = Make.Obj("blocker", home.mainPanel);
-			home.blocker.SetActive(false);
 			StoreData featured = ServerData.Instance.store.storeData.Find(d => d.storeType == storePackType.featured);
 			Make.Button("FeaturedOffer", home.mainPanel, () => {
 				uniBillData.Instance.specialPack = featured;

@@ -17,11 +17,7 @@ namespace Play
 			var arrow = Make.Sprite("Arrow").gameObject.AddComponent<arrowBounce>();
 			arrow.gameObject.SetActive(false);
 
-			var bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");
-			bar.goldText = Make.Text("GoldText", bar.gameObject);
-			bar.silverText = Make.Text("SilverText", bar.gameObject);
-			bar.energyText = Make.Text("EnergyText", bar.gameObject);
-			bar.xpText = Make.Text("XPText", bar.gameObject);
+			var bar = StoreScene.TopBar(Make.Obj("TopBar_Canvas"));
 
 			var screen = Make.Obj("EnhancementScreen");
 			var manager = screen.AddComponent<EnhancementManager>();

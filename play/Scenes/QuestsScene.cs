@@ -9,10 +9,22 @@ namespace Play
 	[Scene("quests", "HomeScreen")]
 	public static class QuestsScene
 	{
-		public static void Build(Host host)
+		/// <summary>The home screen's HomeScreenManager over the "Canvas" with its blocker, and the top bar.</summary>
+		public static HomeScreenManager Home()
 		{
 			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
 			Make.Camera();
+			TopBar_Canvas bar = StoreScene.TopBar(Make.Obj("TopBar_Canvas"));
+			HomeScreenManager home = Make.Add<HomeScreenManager>("HomeScreen");
+			home.topBar = bar;
+			home.mainPanel = Make.Add<Canvas>("Canvas").gameObject;
+			home.blocker = Make.Obj("blocker", home.mainPanel);
+			home.blocker.SetActive(false);
+			return home;
+		}
+
+		public static void Build(Host host)
+		{
 			Make.Prefab("Prefabs/DailyQuest/DailyQuest", Row);
 			Make.Prefab("Prefabs/DailyQuest/DailyQuestPanel", root =>
 			{
@@ -36,22 +48,7 @@ namespace Play
 			});
 			RewardWindowParts.Prefab();
 
-			var bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");
-			bar.goldText = Make.Text("goldText", bar.gameObject);
-			bar.silverText = Make.Text("silverText", bar.gameObject);
-			bar.energyText = Make.Text("energyText", bar.gameObject);
-			bar.energyTimerText = Make.Text("energyTimerText", bar.gameObject);
-			bar.xpText = Make.Text("xpText", bar.gameObject);
-			bar.panel = Make.Add<CanvasGroup>("panel", bar.gameObject).gameObject;
-			bar.messagePanel = Make.Obj("messagePanel", bar.gameObject);
-			bar.messageText = Make.Text("messageText", bar.messagePanel);
-			bar.messagePanel.SetActive(false);
-
-			var home = Make.Add<HomeScreenManager>("HomeScreen");
-			home.topBar = bar;
-			home.mainPanel = Make.Add<Canvas>("Canvas").gameObject;
-			home.blocker = Make.Obj("blocker", home.mainPanel);
-			home.blocker.SetActive(false);
+			HomeScreenManager home = Home();
 			Make.Button("DailyQuestsButton", home.mainPanel, home.CheckDailyQuest);
 			Make.Add<AudioSource>("soundObj").gameObject.AddComponent<GameSound>();
 		}

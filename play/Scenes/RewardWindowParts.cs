@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Play
 {
@@ -85,34 +84,7 @@ namespace Play
 			Make.Prefab("Prefabs/ParticleSmokeReward", o => Particles(o));
 			Make.Prefab("Prefabs/StartingPointForCardSpread", o => { o.AddComponent<TextMesh>(); o.AddComponent<CardSpread>(); });
 			Make.Prefab("Prefabs/Utilities/GenericMessage", o => Message(o));
-			Make.Prefab("Prefabs/TopBar/TopBar_Canvas", o =>
-			{
-				var bar = o.AddComponent<TopBar_Canvas>();
-				bar.panel = Make.Obj("panel", o);
-				bar.panel.AddComponent<CanvasGroup>();
-				bar.goldText = Make.Text("gold", bar.panel);
-				bar.silverText = Make.Text("silver", bar.panel);
-				bar.energyText = Make.Text("energy", bar.panel);
-				bar.energyTimerText = Make.Text("energyTimer", bar.panel);
-				bar.xpText = Make.Text("xp", bar.panel);
-				bar.blocker = Make.Obj("blocker", o);
-				bar.blocker.SetActive(false);
-
-				var sm = bar.storeMessage = Make.Add<StoreMessage>("StoreMessage", o);
-				sm.text = Make.Text("storeText", sm.gameObject);
-				sm.altText = Make.Text("storeAltText", sm.gameObject);
-				sm.itemImage = Make.Add<Image>("itemImage", sm.gameObject);
-				sm.itemSprites = Array.ConvertAll(Enum.GetNames(typeof(storePackType)), k => Resources.Load<Sprite>("Sprites/Store/" + k));
-				sm.buttonText = Make.Text("storeButtonText", Make.Button("storeButton", sm.gameObject, sm.OnButtonPressStore).gameObject);
-				Make.Button("closeStoreMessage", sm.gameObject, sm.OnButtonPressClose);
-				sm.gameObject.SetActive(false);
-
-				var max = bar.cardMaxWindow = Make.Add<CardMaxWindow>("CardMaxWindow", o);
-				max.messageText = Make.Text("cardMaxText", max.gameObject);
-				Make.Button("cardMaxMyCards", max.gameObject, max.OnButtonPressMyCards);
-				Make.Button("cardMaxClose", max.gameObject, max.OnButtonPressClose);
-				max.gameObject.SetActive(false);
-			});
+			Make.Prefab("Prefabs/TopBar/TopBar_Canvas", o => StoreScene.TopBar(o));
 		}
 
 		static ParticleSortingFix Particles(GameObject o)

@@ -18,22 +18,38 @@ namespace Play
 			EngineHost.Run(() => uniBillData.Instance.InitUnibill());
 		}
 
-		/// <summary>The home screen's top bar: currency texts, blocker and message panel.</summary>
-		public static TopBar_Canvas TopBar()
+		/// <summary>The game's top bar (also the TopBar_Canvas prefab) built on o: currency texts on its fading
+		/// panel, the blocker, the message panel, the store prompt and the inventory-full window.</summary>
+		public static TopBar_Canvas TopBar(GameObject o)
 		{
-			TopBar_Canvas bar = Make.Add<TopBar_Canvas>("TopBar_Canvas");
-			GameObject b = bar.gameObject;
-			bar.goldText = Make.Text("Gold", b);
-			bar.silverText = Make.Text("Silver", b);
-			bar.energyText = Make.Text("Energy", b);
-			bar.energyTimerText = Make.Text("EnergyTimer", b);
-			bar.xpText = Make.Text("XP", b);
-			bar.blocker = Make.Obj("Blocker", b);
+			TopBar_Canvas bar = o.AddComponent<TopBar_Canvas>();
+			bar.panel = Make.Add<CanvasGroup>("Panel", o).gameObject;
+			bar.goldText = Make.Text("Gold", bar.panel);
+			bar.silverText = Make.Text("Silver", bar.panel);
+			bar.energyText = Make.Text("Energy", bar.panel);
+			bar.energyTimerText = Make.Text("EnergyTimer", bar.panel);
+			bar.xpText = Make.Text("XP", bar.panel);
+			bar.blocker = Make.Obj("Blocker", o);
 			bar.blocker.SetActive(false);
-			bar.messagePanel = Make.Obj("MessagePanel", b);
+			bar.messagePanel = Make.Obj("MessagePanel", o);
 			bar.messageText = Make.Text("MessageText", bar.messagePanel);
 			Make.Button("CloseMessage", bar.messagePanel, bar.OnButtonPressCloseMessage);
 			bar.messagePanel.SetActive(false);
+
+			StoreMessage sm = bar.storeMessage = Make.Add<StoreMessage>("StoreMessage", o);
+			sm.text = Make.Text("StoreText", sm.gameObject);
+			sm.altText = Make.Text("StoreAltText", sm.gameObject);
+			sm.itemImage = Make.Add<Image>("ItemImage", sm.gameObject);
+			sm.itemSprites = Array.ConvertAll(Enum.GetNames(typeof(storePackType)), k => Resources.Load<Sprite>("Sprites/Store/" + k));
+			sm.buttonText = Make.Text("StoreButtonText", Make.Button("StoreButton", sm.gameObject, sm.OnButtonPressStore).gameObject);
+			Make.Button("CloseStoreMessage", sm.gameObject, sm.OnButtonPressClose);
+			sm.gameObject.SetActive(false);
+
+			CardMaxWindow max = bar.cardMaxWindow = Make.Add<CardMaxWindow>("CardMaxWindow", o);
+			max.messageText = Make.Text("CardMaxText", max.gameObject);
+			Make.Button("CardMaxMyCards", max.gameObject, max.OnButtonPressMyCards);
+			Make.Button("CardMaxClose", max.gameObject, max.OnButtonPressClose);
+			max.gameObject.SetActive(false);
 			return bar;
 		}
 
@@ -41,20 +57,7 @@ namespace Play
 		{
 			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_homeScreen]);
 			StartBilling();
-			TopBar_Canvas bar = TopBar();
-			GameObject b = bar.gameObject;
-
-			StoreMessage sm = Make.Add<StoreMessage>("StoreMessage", b);
-			bar.storeMessage = sm;
-			sm.text = Make.Text("StoreText", sm.gameObject);
-			sm.altText = Make.Text("StoreAltText", sm.gameObject);
-			sm.itemImage = Make.Add<Image>("ItemImage", sm.gameObject);
-			string[] kinds = Enum.GetNames(typeof(storePackType));
-			sm.itemSprites = Array.ConvertAll(kinds, k => Resources.Load<Sprite>("Sprites/Store/" + k));
-			Button go = Make.Button("StoreButton", sm.gameObject, sm.OnButtonPressStore);
-			sm.buttonText = Make.Text("StoreButtonText", go.gameObject);
-			Make.Button("CloseStoreMessage", sm.gameObject, sm.OnButtonPressClose);
-			sm.gameObject.SetActive(false);
+			TopBar_Canvas bar = TopBar(Make.Obj("TopBar_Canvas"));
 
 			GameObject home = Make.Obj("HomeScreen");
 			YesNoButton dialog = Make.Add<YesNoButton>("YesNoWindow", home);
@@ -84,11 +87,8 @@ namespace Play
 					Store_Canvas.BeginUnibill(item, pack);
 				}));
 			}
-			foreach (string k in kinds)
-			{
-				storePackType kind = (storePackType)Enum.Parse(typeof(storePackType), k);
-				Make.Button("Need_" + k, home, () => bar.LoadStoreMessage(kind, 1));
-			}
+			foreach (storePackType kind in Enum.GetValues(typeof(storePackType)))
+				Make.Button("Need_" + kind, home, () => bar.LoadStoreMessage(kind, 1));
 		}
 	}
 }

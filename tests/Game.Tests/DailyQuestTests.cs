@@ -57,7 +57,7 @@ namespace Game.Tests
 			run.Do(TopClaim, "wait 6");
 			Assert.Equal(gold, p.gold);
 			Assert.Equal(silver + 100, p.silver);
-			Assert.Equal((silver + 100).ToString(), GameObject.Find("TopBar_Canvas/silverText").GetComponent<Text>().text);
+			Assert.Equal((silver + 100).ToString(), GameObject.Find("TopBar_Canvas/Panel/Silver").GetComponent<Text>().text);
 			Assert.Equal(new[] { "Match Master 0/5 PLAY", "Victor 1/2 PLAY" }, Rows().Select(Row));
 			Assert.Equal(new[] { "dqWinM3a", "dqPlayM3b" }, p.dailyQuestIds);
 			ParseObject saved = Saved();

@@ -48,10 +48,10 @@ namespace Game.Tests
 			}
 			finally { Values.maximumInventory = max; }
 			Assert.Equal("Level 5", Shown("levelText"));
-			Assert.StartsWith("You have " + (held + 1) + " cards", GameObject.Find("cardMaxText").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.StartsWith("You have " + (held + 1) + " cards", GameObject.Find("CardMaxText").GetComponent<UnityEngine.UI.Text>().text);
 			Assert.Equal(new object[] { 5, 720, gold + 1 + 20, silver + 100, 5, 5 },
 				new[] { "level", "xp", "gold", "silver", "energy_current", "bloodPoints_current" }.Select(k => (object)Saved.Get<int>(k)));
-			Assert.Equal((Me.gold + ""), GameObject.Find("gold").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal((Me.gold + ""), GameObject.Find("Gold").GetComponent<UnityEngine.UI.Text>().text);
 			Assert.Equal(new[] { 1 }, Me.dailyQuestProgress);
 			// qm1a's card list is used up: a common artifact, saved among the player's cards
 			Assert.Equal(cards + 1, ParseStore.All("playerCard").Count);
@@ -98,9 +98,9 @@ namespace Game.Tests
 			EndRound(run, false);
 			run.Do("wait 6", "tap replayBtn");
 			Assert.Equal(0, Me.energy_current);
-			Assert.Equal("You need 1", GameObject.Find("storeText").GetComponent<UnityEngine.UI.Text>().text);
+			Assert.Equal("You need 1", GameObject.Find("StoreText").GetComponent<UnityEngine.UI.Text>().text);
 			Assert.True(Window.gameObject.activeSelf);
-			run.Do("press closeStoreMessage", "tap nextButton", "wait 3");
+			run.Do("press CloseStoreMessage", "tap nextButton", "wait 3");
 			Assert.Equal(Values.scenes[Values.scn_quests], Application.loadedLevelName);
 		}
 
