@@ -63,6 +63,13 @@ namespace Play
 			return msg;
 		}
 
+		/// <summary>The "soundObj" (with music also the "musicObj") the scripts find, unless an earlier scene left one.</summary>
+		public static void Audio(bool music)
+		{
+			if (music && GameObject.Find("musicObj") == null) Add<AudioSource>("musicObj").gameObject.AddComponent<GameMusic>();
+			if (GameObject.Find("soundObj") == null) Add<AudioSource>("soundObj").gameObject.AddComponent<GameSound>();
+		}
+
 		public static Camera Camera()
 		{
 			var c = Add<Camera>("Main Camera", null, 0, 0);

@@ -13,9 +13,7 @@ namespace Play
 		{
 			EngineHost.SetLoadedLevel(Values.scenes[Values.scn_mainMenu]);
 			Make.Camera();
-			var sound = Make.Obj("soundObj");
-			sound.AddComponent<AudioSource>();
-			sound.AddComponent<GameSound>();
+			Make.Audio(false);
 			var canvas = Rect(Make.Add<Canvas>("Canvas").gameObject);
 			var ca = Make.Add<ChooseAvatar>("ChooseAvatar");
 

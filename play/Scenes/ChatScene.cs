@@ -10,9 +10,7 @@ namespace Play
 	{
 		public static void Build(Host host)
 		{
-			var sound = Make.Obj("soundObj");
-			sound.AddComponent<AudioSource>();
-			sound.AddComponent<GameSound>();
+			Make.Audio(false);
 			var canvas = Make.Add<Canvas>("Canvas");
 			canvas.gameObject.AddComponent<RectTransform>();
 			var chatButton = Make.Button("chatButton", canvas.gameObject).gameObject.AddComponent<ChatButton>();

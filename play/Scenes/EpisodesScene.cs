@@ -64,8 +64,7 @@ namespace Play
 			gen.eventQuests = Make.Add<EventQuests>("EventQuests", canvas.gameObject);
 			gen.eventQuests.eventButton = Make.Button("EventButton", canvas.gameObject, gen.eventQuests.OnButtonPressEvent).gameObject;
 
-			Make.Add<AudioSource>("musicObj").gameObject.AddComponent<GameMusic>();
-			Make.Add<AudioSource>("soundObj").gameObject.AddComponent<GameSound>();
+			Make.Audio(true);
 			var chat = Make.Button("ChatButton", canvas.gameObject).gameObject.AddComponent<ChatButton>();
 			chat.GetComponent<Button>().onClick.AddListener(chat.OnButtonPressChat);
 			chat.mainCanvas = canvas;

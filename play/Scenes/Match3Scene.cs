@@ -61,8 +61,7 @@ namespace Play
 		/// and the quest record of the player's sub-location, made as the quest list makes it before it loads a round.</summary>
 		public static void RoundStart()
 		{
-			if (GameObject.Find("musicObj") == null) { var mo = Make.Obj("musicObj"); mo.AddComponent<AudioSource>(); mo.AddComponent<GameMusic>(); }
-			if (GameObject.Find("soundObj") == null) { var so = Make.Obj("soundObj"); so.AddComponent<AudioSource>(); so.AddComponent<GameSound>(); Object.DontDestroyOnLoad(so); }
+			Make.Audio(true);
 			StoreScene.StartBilling();
 			EngineHost.Run(() => ServerData.Instance.my_player.saveOrCreatePlayerQuestDataOnStart(ServerData.Instance.getCurSubLocation().questMapObjectId));
 		}

@@ -50,7 +50,7 @@ namespace Play
 
 			HomeScreenManager home = Home();
 			Make.Button("DailyQuestsButton", home.mainPanel, home.CheckDailyQuest);
-			Make.Add<AudioSource>("soundObj").gameObject.AddComponent<GameSound>();
+			Make.Audio(false);
 		}
 
 		/// <summary>A quest row: background, title, reward panel (gold, silver, card), progress, slider,
