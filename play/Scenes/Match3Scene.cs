@@ -79,7 +79,7 @@ namespace Play
 			Make.Prefab("Prefabs/cardObj", o => Card(o));
 			Make.Prefab("Prefabs/hitAmount", o => { o.AddComponent<TextMesh>(); o.AddComponent<HitRising>(); });
 			foreach (var p in new[] { "explosion", "particleHealth", "particleDeath" })
-				Make.Prefab("Prefabs/" + p, o => Particles(o));
+				Make.Prefab("Prefabs/" + p, o => RewardWindowParts.Particles(o));
 			foreach (var p in new[] { "trailEffect", "trailEffectEnemy" })
 				Make.Prefab("Prefabs/" + p, o => { o.AddComponent<TrailRenderer>(); o.AddComponent<ArcShot>(); });
 			Make.Prefab("Prefabs/matchEffect", o => { o.AddComponent<SpriteRenderer>(); o.AddComponent<TrailRenderer>(); o.AddComponent<SymbolParticles>(); });
@@ -101,13 +101,6 @@ namespace Play
 			var sr = Make.Add<SpriteRenderer>(name);
 			sr.enabled = false;
 			return sr;
-		}
-
-		static ParticleSortingFix Particles(GameObject o)
-		{
-			o.AddComponent<ParticleSystem>();
-			o.AddComponent<Renderer>();
-			return o.AddComponent<ParticleSortingFix>();
 		}
 
 		static GenericMsgScr Message(string name, float x, float y)

@@ -87,7 +87,8 @@ namespace Play
 			Make.Prefab("Prefabs/TopBar/TopBar_Canvas", o => StoreScene.TopBar(o));
 		}
 
-		static ParticleSortingFix Particles(GameObject o)
+		/// <summary>A particle effect with its renderer and sorting fix.</summary>
+		public static ParticleSortingFix Particles(GameObject o)
 		{
 			o.AddComponent<ParticleSystem>();
 			o.AddComponent<Renderer>();
