@@ -3,13 +3,13 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.InScene;
 
 namespace Game.Tests
 {
 	public class EpisodesTests
 	{
 		static GenerateEpisodes Map { get { return (GenerateEpisodes)UnityEngine.Object.FindObjectOfType(typeof(GenerateEpisodes)); } }
-		static PlayerData Me { get { return ServerData.Instance.my_player; } }
 		static bool Locked(string episode) { return GameObject.Find(episode).transform.FindChild("Lock(Clone)") != null; }
 		static bool Timer(string episode) { return GameObject.Find(episode).transform.FindChild("Timer").gameObject.activeSelf; }
 		static bool Active(string name) { return GameObject.Find(name) != null; }

@@ -3,13 +3,13 @@ using System.Linq;
 using Parse;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.InScene;
 
 namespace Game.Tests
 {
 	public class HiddenObjectTests
 	{
 		static HiddenGame Game { get { return (HiddenGame)Object.FindObjectOfType(typeof(HiddenGame)); } }
-		static PlayerData Me { get { return ServerData.Instance.my_player; } }
 		// the record of the scene's quest, Hermit's Hut (qm1e), made when the round starts
 		static ParseObject Quest { get { return ParseStore.All("playerQuest").Single(q => q.Get<ParseObject>("questMapId").ObjectId == "qm1e"); } }
 		static string Shown(string name) { return GameObject.Find(name).GetComponent<TextMesh>().text; }

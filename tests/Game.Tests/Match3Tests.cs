@@ -1,20 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Parse;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.InScene;
 
 namespace Game.Tests
 {
 	public class Match3Tests
 	{
-		static Match3Mode M3 { get { return (Match3Mode)UnityEngine.Object.FindObjectOfType(typeof(Match3Mode)); } }
-		static T Field<T>(string name) { return (T)typeof(Match3Mode).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(M3); }
-		static ItemScript[,] Board { get { return Field<ItemScript[,]>("itemsArray"); } }
-		static CardObj[] Enemies { get { return Field<CardObj[]>("enemyCards"); } }
-		static PlayerData Me { get { return ServerData.Instance.my_player; } }
 		static bool Over { get { return M3.youWin.enabled || M3.youLose.enabled; } }
 		static ParseObject Quest { get { return ParseStore.All("playerQuest").First(q => q.ObjectId == "pq01"); } }
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using Play;
 using Xunit;
 
@@ -24,5 +25,15 @@ namespace Game.Tests
 			foreach (var c in commands) Host.Exec(c);
 			return this;
 		}
+	}
+
+	/// <summary>What the tests read of the running scene: the player, and the match-3 round with its board and opponents.</summary>
+	public static class InScene
+	{
+		public static PlayerData Me { get { return ServerData.Instance.my_player; } }
+		public static Match3Mode M3 { get { return (Match3Mode)UnityEngine.Object.FindObjectOfType(typeof(Match3Mode)); } }
+		public static T Field<T>(string name) { return (T)typeof(Match3Mode).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(M3); }
+		public static ItemScript[,] Board { get { return Field<ItemScript[,]>("itemsArray"); } }
+		public static CardObj[] Enemies { get { return Field<CardObj[]>("enemyCards"); } }
 	}
 }

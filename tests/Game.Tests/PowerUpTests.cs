@@ -1,20 +1,15 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Parse;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Game.Tests.InScene;
 
 namespace Game.Tests
 {
 	public class PowerUpTests
 	{
-		static Match3Mode M3 { get { return (Match3Mode)Object.FindObjectOfType(typeof(Match3Mode)); } }
-		static T Field<T>(string name) { return (T)typeof(Match3Mode).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(M3); }
-		static ItemScript[,] Board { get { return Field<ItemScript[,]>("itemsArray"); } }
-		static CardObj[] Enemies { get { return Field<CardObj[]>("enemyCards"); } }
-		static PlayerData Me { get { return ServerData.Instance.my_player; } }
 		static IList<int> Saved(string key) { return ParseStore.All("player").First(p => p.ObjectId == "plRowan").Get<IList<int>>(key); }
 		static string Count(string button) { return GameObject.Find(button).GetComponentInChildren<Text>().text; }
 

@@ -3,21 +3,20 @@ using System.Linq;
 using Parse;
 using UnityEngine;
 using Xunit;
+using static Game.Tests.InScene;
 
 namespace Game.Tests
 {
 	public class RewardTests
 	{
-		static Match3Mode M3 { get { return (Match3Mode)Object.FindObjectOfType(typeof(Match3Mode)); } }
 		static RewardsPF Window { get { return M3.rewardWindow; } }
-		static PlayerData Me { get { return ServerData.Instance.my_player; } }
 		static ParseObject Saved { get { return ParseStore.All("player").First(p => p.ObjectId == "plRowan"); } }
 		static string Shown(string name) { return GameObject.Find(name).GetComponent<TextMesh>().text; }
 
 		// Ends the round as the board's last hit would: the opponents fall (or the user does).
 		static void EndRound(PlayRun run, bool win)
 		{
-			foreach (var c in (CardObj[])typeof(Match3Mode).GetField("enemyCards", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(M3))
+			foreach (var c in Enemies)
 				if (win) c.health = 0;
 			if (!win) M3.userCard.health = 0;
 			M3.checkGameState = true;
