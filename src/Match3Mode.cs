@@ -1027,7 +1027,7 @@ public class Match3Mode : MonoBehaviour
                 for (int j = 0; j < numHoles; j++)
                 {
                 	createItemAt(i,j,numHoles);
-                	
+                	stoppedDropping = true;
                 }
             }
             if (stoppedDropping == false)
@@ -1513,8 +1513,9 @@ public class Match3Mode : MonoBehaviour
 		            float halfBonusMultiplier = 0.5f;
 
                     // Each type's value is halved. hitBonus follows the largest seen so far, and a
-                    // larger value pushes the old one, halved again, into accumBonus. For example,
-                    // 1.0 then 1.5 gives hitBonus 0.75 and accumBonus 0.25 plus the combo amounts.
+                    // larger value pushes the old one, halved again, into accumBonus; any other is
+                    // added to accumBonus. For example, 1.0 then 1.5 gives hitBonus 0.75 and
+                    // accumBonus 0.25 plus the combo amounts.
                     for (int i = 0; i < attackedComboTypes.Length; i++)
                     {
                         if (hitBonus == 0)
@@ -1527,7 +1528,7 @@ public class Match3Mode : MonoBehaviour
                             hitBonus = attackedTypes[i] * halfBonusMultiplier;
                         }                        
                         else{
-                            accumBonus = attackedTypes[i] * halfBonusMultiplier;
+                            accumBonus += attackedTypes[i] * halfBonusMultiplier;
                         }
                         accumBonus += attackedComboTypes[i];
                     }

@@ -343,7 +343,9 @@ public class PowerUpMenu : MonoBehaviour
             for (int i = 0; i < player.m3ElitePowerUps.Count; i++)
             {
                 eliteAmountTexts[i].text = "x" + player.m3ElitePowerUps[i].ToString();
-                eliteTotalTexts[i].text = "x" + player.m3ElitePowerUps[i].ToString();
+                // Only elites with an action have a side text (see CreateSidePowerUps).
+                if (i < eliteTotalTexts.Count)
+                    eliteTotalTexts[i].text = "x" + player.m3ElitePowerUps[i].ToString();
             }
 
             for (int i = 0; i < player.m3CommonPowerUps.Count; i++)

@@ -171,6 +171,8 @@ public class RewardsPF : MonoBehaviour
 	{
 		Debug.Log("ratingCancelCallback");
 		leveledUp= false;
+		if(replayPressed)
+			replayFunction();
 		
 		
 	}
@@ -185,7 +187,8 @@ public class RewardsPF : MonoBehaviour
 		#elif UNITY_IPHONE
 		Application.OpenURL(Values.rateURLiOS);
 		#endif
-		
+		if(replayPressed)
+			replayFunction();
 	}
 	
 	
@@ -279,8 +282,8 @@ public class RewardsPF : MonoBehaviour
     public void init(int silverAmout, int goldAmt, int xpAmt, bool showUserBar, string cardMetaId, int stars, bool isPVP = false)
     {
 		isRewardScreenLoaded = false;
-		init(silverAmout, goldAmt, xpAmt, showUserBar, cardMetaId);
 		this.isPVP = isPVP;
+		init(silverAmout, goldAmt, xpAmt, showUserBar, cardMetaId);
 		 stars = -1;
 		if(stars >= 0)
 			this.stars = stars;
@@ -629,7 +632,7 @@ public class RewardsPF : MonoBehaviour
 		
 		if(userWon)
 		{
-			if(srvr.my_player.fb_loggedIn && isPVP)
+			if(isPVP && srvr.my_player.fb_loggedIn)
 				facebookButton.SetActive(true);
 			else
 			{
@@ -1023,7 +1026,7 @@ public class RewardsPF : MonoBehaviour
 				else
 				{
 					if(topBarScr.gameObject.activeSelf)
-						topBarScr.gameObject.SetActive(true);
+						topBarScr.gameObject.SetActive(false);
 					
 				}
 			}
@@ -1243,7 +1246,7 @@ public class RewardsPF : MonoBehaviour
 								topBarScr.ChangeEnergy();
 
 								// if energy was previously full, start the count down
-								if (srvr.my_player.energy_current == srvr.my_player.energy_max-1)
+								if (srvr.my_player.energy_current + srvr.getCurSubLocation().energy_req == srvr.my_player.energy_max)
 								{
 									topBarScr.TriggerEnergyCountDown();
 								}
@@ -1510,7 +1513,7 @@ public class RewardsPF : MonoBehaviour
 			message = srvr.pvpServerData.pvpOpponentData.bragMessage;
 		}
 
-		message2 = srvr.my_player.username + "'s battle against " + srvr.pvpServerData.pvpOpponentData.targetName + " was victorious!";
+		message2 = srvr.my_player.username + "'s battle against " + srvr.pvpServerData.pvpOpponentData.targetName + (srvr.pvpServerData.pvpOpponentData.attackerWon ? " was victorious!" : " was defeated!");
 		
         if (srvr.my_player.chosenVictim != null)
         {

@@ -35,9 +35,8 @@ public class powerUpsDropdown : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
     {
-        // Runs once, after the player is valid and has at least one elite power-up. A player with
-        // only common power-ups never gets the list.
-        if (srvr.my_player.isValid && !isReady && srvr.my_player.elitePowerUps.Count > 0)
+        // Runs once, after the player is valid and has at least one power-up.
+        if (srvr.my_player.isValid && !isReady && (srvr.my_player.elitePowerUps.Count > 0 || srvr.my_player.commonPowerUps.Count > 0))
         {
             isReady = true;
             CreateDropDown();

@@ -162,6 +162,13 @@ namespace Game.Tests
 			Arrange("abcabc", "bcabca", "cabcab", "abcabc", "bcUbca", "UUbcab");
 			Turn(run, "drag \"[2 5]\" \"[2 4]\"");
 			Assert.Equal(user + 5, M3.userCard.health);
+
+			// runs of two types no card has at once: half of each hits every opponent, as hard as a run of its own symbol
+			foe0 = Enemies[0].health;
+			foe1 = Enemies[1].health;
+			Arrange("abcabc", "bcabca", "cabcab", "abcabc", "aabcab", "bbacab");
+			Turn(run, "drag \"[2 5]\" \"[2 4]\"");
+			Assert.Equal(new[] { foe0 - 5, foe1 - 5 }, new[] { Enemies[0].health, Enemies[1].health });
 		}
 
 		[Fact]

@@ -109,6 +109,19 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void WithMoreEliteKindsThanEliteActionsTheOpenedListStillShowsTheCounts()
+		{
+			var run = new PlayRun("match3");
+			Me.m3ElitePowerUps.AddRange(new[] { 1, 1 });	// four elite kinds, two with an action
+			run.Do("wait 1");
+			Settle(run);
+			Me.m3CommonPowerUps[0] = 5;
+			run.Do("press powerUpButton");
+			Assert.Equal("x5", Count("PU shuffle"));
+			Assert.Equal("x5", GameObject.Find("PowerUp shuffle").transform.GetChild(2).GetComponent<Text>().text);
+		}
+
+		[Fact]
 		public void TheHintShowsAfter15IdleSecondsButNotSoonAfterAPowerUp()
 		{
 			var run = Start();
