@@ -435,6 +435,7 @@ public class ChooseAvatar : MonoBehaviour
         {
             rewardCards[totalCards].Init(srvr.cardsMetaList[srvr.my_player.avatarCardMetaID], this);
             rewardCards[totalCards].gameObject.SetActive(false);
+            totalCards++;
         }
 
 
@@ -709,9 +710,6 @@ public class ChooseAvatar : MonoBehaviour
         nameObject.SetActive(false);
         avatarSelectObject.SetActive(true);
         loginPanelBackgroundImage.gameObject.SetActive(true);
-        // The register panel is hidden and then shown again, so it ends up visible on the avatar
-        // list.
-        registerObject.SetActive(true);
         Util.ResetPhysicalBackButton();
     }
 

@@ -15,6 +15,7 @@ public class LoadingScript : MonoBehaviour {
 
     private Image loadI;
     private Text loadT;
+    private Color loadImageColor;
 
     private bool isActive;
     private bool lockScreen;
@@ -22,6 +23,7 @@ public class LoadingScript : MonoBehaviour {
 	void Awake () {
         loadI = GetComponent<Image>();
         loadT = GetComponentInChildren<Text>();
+        loadImageColor = loadI.color;
 	}
 	
 	// Update is called once per frame
@@ -49,6 +51,7 @@ public class LoadingScript : MonoBehaviour {
     public void LoadScreenOn()
     {
         isActive = true;
+        StopAllCoroutines();
         StartCoroutine(animateLoadScreen());
     }
 
@@ -77,7 +80,7 @@ public class LoadingScript : MonoBehaviour {
             float i = .5f;
             while (i > .05f)
             {
-                loadI.color = new Color(loadI.color.r, loadI.color.g, loadI.color.b, i);
+                loadI.color = new Color(loadImageColor.r, loadImageColor.g, loadImageColor.b, i);
                 loadT.color = new Color(loadingTextColor.r, loadingTextColor.g, loadingTextColor.b, i);
                 yield return new WaitForSeconds(.1f);
                 i -= .05f;
@@ -85,7 +88,7 @@ public class LoadingScript : MonoBehaviour {
             i = .05f;
             while (i < .5f)
             {
-                loadI.color = new Color(loadI.color.r, loadI.color.g, loadI.color.b, i);
+                loadI.color = new Color(loadImageColor.r, loadImageColor.g, loadImageColor.b, i);
                 loadT.color = new Color(loadingTextColor.r, loadingTextColor.g, loadingTextColor.b, i);
                 yield return new WaitForSeconds(.1f);
                 i += .05f;

@@ -71,9 +71,9 @@ public class StoreMessage : MonoBehaviour {
 			    text.text = "You need " + amountRequired;
 
 		}
-		// GameObject.Find returns null if the top bar is absent, and GetComponent on null then
-		// throws, so the check below does not cover a missing object.
-		topBar = GameObject.Find("TopBar_Canvas").GetComponent<TopBar_Canvas>();
+		// GameObject.Find returns null if the top bar is absent, as in battle.
+		GameObject topBarObj = GameObject.Find("TopBar_Canvas");
+		topBar = topBarObj ? topBarObj.GetComponent<TopBar_Canvas>() : null;
 		if (topBar)
         {
 			topBar.blocker.SetActive (true);
@@ -108,6 +108,7 @@ public class StoreMessage : MonoBehaviour {
 		} else {
             Util.loadScene(Values.scenes[Values.scn_storeScreen]);
 		}
+		Util.ResetPhysicalBackButton();
 		this.gameObject.SetActive (false);
 	}
 

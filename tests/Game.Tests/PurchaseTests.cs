@@ -132,6 +132,11 @@ namespace Game.Tests
 			run.Do("wait 1");
 			Assert.Equal(new Color(0, 0, 0, 0.5f), loading.GetComponent<Image>().color);
 			Assert.Equal(Color.black, GameObject.Find("LoadingText").GetComponent<Text>().color);
+
+			// a later pulse has the image's own tint again
+			EngineHost.Run(() => loading.LoadScreenOn());
+			run.Do("frames 1");
+			Assert.Equal(new Color(1, 1, 1, 0.5f), loading.GetComponent<Image>().color);
 		}
 	}
 }
