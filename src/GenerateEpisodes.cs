@@ -247,6 +247,7 @@ public class GenerateEpisodes : MonoBehaviour
 
         foreach (Transform child in botPanel.transform)
             Destroy(child.gameObject);
+        episodes.Clear();
 
         RectTransform panelRect = GetComponent<RectTransform>();
 

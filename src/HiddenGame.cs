@@ -280,11 +280,11 @@ public class HiddenGame : MonoBehaviour {
 					selMetaIndex = subLocationMeta.hiddenObjItems[0]-1;
 						
 				// Fixed item lists apply only on the first win (no rewards yet). Entries 1..6 give
-				// at most six items, and numbers not below the scene's numItems are dropped.
-				if(subLocationMeta.hiddenObjItems.Count>1  && playerQuestData.rewardsArray.Count==0){
+				// at most six items, and numbers above the scene's numItems are dropped.
+				if(subLocationMeta.hiddenObjItems.Count>1  && (playerQuestData==null || playerQuestData.rewardsArray.Count==0)){
 					useRandom=false;
 					for(int i=1; i < Mathf.Min(subLocationMeta.hiddenObjItems.Count,7); i++){
-						if(subLocationMeta.hiddenObjItems[i]<HOMetaList[selMetaIndex].numItems ){
+						if(subLocationMeta.hiddenObjItems[i]<=HOMetaList[selMetaIndex].numItems ){
 							findItemList.Add(subLocationMeta.hiddenObjItems[i]);
 						}
 					
@@ -303,7 +303,7 @@ public class HiddenGame : MonoBehaviour {
 						// negative disables turns on the first play and afterwards gives its
 						// absolute value, e.g. -4 gives 4 turns on replays.
 						if(subLocationMeta.battleDifficulty[1]<=0){
-							if(playerQuestData.rewardsArray.Count==0 || subLocationMeta.battleDifficulty[1]==0){
+							if(playerQuestData==null || playerQuestData.rewardsArray.Count==0 || subLocationMeta.battleDifficulty[1]==0){
 								enableTurns=false;
 							}else{
 								numTurns = -subLocationMeta.battleDifficulty[1];
@@ -818,7 +818,7 @@ public class HiddenGame : MonoBehaviour {
 			yield return new WaitForSeconds(0.05f);
 			i += 0.1f;
 		}
-		
+		sr.color = Color.white;
 	}
 
 
@@ -828,7 +828,8 @@ public class HiddenGame : MonoBehaviour {
 		string itemRewards=null;
 		int stars=0;
 		// Runs once per game end because the state moves to idle at the end.
-		player.CheckAndUpdateDailyQuest(Values.dq_playHO,1);
+		if(player!=null)
+			player.CheckAndUpdateDailyQuest(Values.dq_playHO,1);
 		if(foundItems==totalItems){
 
 			if(gameMusic!=null){
@@ -846,7 +847,8 @@ public class HiddenGame : MonoBehaviour {
 				stars=1;
 			}
 
-			player.CheckAndUpdateDailyQuest(Values.dq_winHO,1);
+			if(player!=null)
+				player.CheckAndUpdateDailyQuest(Values.dq_winHO,1);
 
 			if (!PlayerPrefs.HasKey(Values.hOCount)){ PlayerPrefs.SetInt(Values.hOCount,1);}
 			else {
@@ -889,11 +891,11 @@ public class HiddenGame : MonoBehaviour {
 				                   subLocationMeta.rewardGold,
 				                   subLocationMeta.rewardXP,
 				                   true, itemRewards, stars, false);
+				Dictionary<string, object> myData = new Dictionary<string, object>();
+				string qr = "W_HO_"+subLocationMeta.episode+"_"+subLocationMeta.locationName;
+				myData.Add("questResult", qr );
+				Util.LogEvents(Values.al_quest,myData);
 			}
-			Dictionary<string, object> myData = new Dictionary<string, object>();
-			string qr = "W_HO_"+subLocationMeta.episode+"_"+subLocationMeta.locationName;
-			myData.Add("questResult", qr );
-			Util.LogEvents(Values.al_quest,myData);
 		}else{
 
 			if(gameMusic!=null){
@@ -909,11 +911,11 @@ public class HiddenGame : MonoBehaviour {
 				                   0,
 				                   subLocationMeta.rewardXP/2,
 				                   true, itemRewards);
+				Dictionary<string, object> myData = new Dictionary<string, object>();
+				string qr = "L_HO_"+subLocationMeta.episode+"_"+subLocationMeta.locationName;
+				myData.Add("questResult", qr );
+				Util.LogEvents(Values.al_quest,myData);
 			}
-			Dictionary<string, object> myData = new Dictionary<string, object>();
-			string qr = "L_HO_"+subLocationMeta.episode+"_"+subLocationMeta.locationName;
-			myData.Add("questResult", qr );
-			Util.LogEvents(Values.al_quest,myData);
 		}
 		gameEndFadeOut.gameObject.SetActive(true);
 		rewardWindow.setQuestResults(foundItems==totalItems,stars,new System.Action(restart),false);

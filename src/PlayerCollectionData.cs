@@ -30,6 +30,7 @@ public class PlayerCollectionData
 
     public void saveOrCreateNewEntry(string collectionId)
     {
+        this.collectionId = collectionId;
         // Reuses the loaded record so saving updates it instead of creating a duplicate.
         if (collectionRecord == null)
         {

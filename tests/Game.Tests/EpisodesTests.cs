@@ -105,7 +105,9 @@ namespace Game.Tests
 		{
 			var run = new PlayRun("episodes");
 			Me.seasonMiddleRewardClmd[0] = 2;
-			run.Do("frames 2", "press \"Season Reward\"");
+			// to season 2 and back first: the map is built anew each time
+			run.Do("frames 2", "tap ArrowRight", "frames 1", "tap ArrowLeft", "frames 1", "press \"Season Reward\"");
+			Assert.Equal(6, Map.episodes.Count);
 			Assert.EndsWith("You have received 2/3 Mid Season Rewards", Map.tutorialMsgScr.msgText.text);
 			Func<bool> buttonsOn = () => Map.episodes.All(e => e.GetComponent<Button>().enabled);
 			Assert.True(Map.episodes.All(e => !e.GetComponent<Button>().enabled));

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Parse;
 using UnityEngine;
 using Xunit;
@@ -69,6 +70,28 @@ namespace Game.Tests
 			Assert.Equal(new[] { silver + 200, gold + 3, xp + 50 }, new[] { Me.silver, Me.gold, Me.xp });
 			Assert.Equal("You Win", Game.rewardWindow.congratsText.text);
 			Assert.Equal(new[] { 1 }, Me.dailyQuestProgress);	// a hidden-object round played
+		}
+
+		[Fact]
+		public void WithNoQuestRecordOrNoSubLocationTheRoundStillRunsToItsResult()
+		{
+			// no record of the quest yet: its fixed items are looked for
+			var run = new PlayRun("hidden");
+			Me.questsDict.Remove("qm1e");
+			run.Do("wait 4", "tap tutorialPanel", "tap 1");
+			Assert.Equal("1/6", Shown("itemsMesh"));
+
+			// no current sub-location: random items, and the round ends with its result
+			run = new PlayRun("hidden");
+			Me.subLocationIdx = 9;
+			run.Do("wait 4", "tap tutorialPanel");
+			foreach (int item in (List<int>)typeof(HiddenGame).GetField("findItemList", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game))
+				run.Do("tap " + item);
+			run.Do("frames 2");
+			Assert.Equal("You Win!", Shown("gameStatus"));
+			run.Do("frames 2");
+			Assert.Equal("You Win", Game.rewardWindow.congratsText.text);
+			Assert.DoesNotContain("Exception", run.Output.ToString());
 		}
 
 		[Fact]
