@@ -117,7 +117,9 @@ public class ChatManager : UnityEngine.MonoBehaviour
     {
         if (this.keyboard != null && !this.keyboard.wasCanceled && this.keyboard.done)
         {
+            this.textInputField.text = this.keyboard.text;
             this.SendMessage();
+            this.keyboard = null;
         }
     }
 
@@ -248,6 +250,8 @@ public class ChatManager : UnityEngine.MonoBehaviour
         {
             this.currentChannel = Values.globalChannel;
             this.HighlightTab(this.globalTab);
+            this.UnHighlightTab(this.season1Tab);
+            this.UnHighlightTab(this.season2Tab);
             this.globalChatPanel.SetActive(true);
             this.season1ChatPanel.SetActive(false);
             this.season2ChatPanel.SetActive(false);

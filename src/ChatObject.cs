@@ -10,6 +10,8 @@ public class ChatObject : UnityEngine.MonoBehaviour
 
     private CardMeta cardMeta;
 
+    private UnityEngine.Sprite avatarSprite;
+
     public void Init(string username, string avatarID, string message)
     {
         this.usernameText.text = username;
@@ -34,6 +36,10 @@ public class ChatObject : UnityEngine.MonoBehaviour
         while (this.avatarImage.sprite.name == "backcard")
         {
             yield return null;
+            if (this == null)
+            {
+                yield break;
+            }
         }
 
         this.cardMeta.sprites[0] = null;
@@ -46,6 +52,7 @@ public class ChatObject : UnityEngine.MonoBehaviour
         UnityEngine.Rect r = new UnityEngine.Rect(0f, 0f, (float)processedTexture.width, (float)processedTexture.height);
         UnityEngine.Sprite mysprite = UnityEngine.Sprite.Create(processedTexture, r, new UnityEngine.Vector2(0.5f, 0.5f), 100f);
         this.avatarImage.sprite = mysprite;
+        this.avatarSprite = mysprite;
         yield break;
     }
 
@@ -54,6 +61,12 @@ public class ChatObject : UnityEngine.MonoBehaviour
         if (this.cardMeta != null)
         {
             this.cardMeta.sprites[0] = null;
+        }
+
+        if (this.avatarSprite != null)
+        {
+            UnityEngine.Object.Destroy(this.avatarSprite.texture);
+            UnityEngine.Object.Destroy(this.avatarSprite);
         }
     }
 }

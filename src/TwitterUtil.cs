@@ -27,14 +27,17 @@ public class TwitterUtil : MonoBehaviour {
 		WWW www = new WWW(url);
 
 		// Yielding the WWW suspends the coroutine until the download finishes; unlike
-		// PostImageToTwitter, no card-back check or error check is made before posting the bytes.
+		// PostImageToTwitter, no card-back check is made, and a failed download posts nothing.
 		yield return www;
 
-		byte[] imgBytes = www.bytes;
+		if (string.IsNullOrEmpty (www.error)) {
+			byte[] imgBytes = www.bytes;
 
-		TwitterSNS.Instance ().PostImage (imgBytes, message);
+			TwitterSNS.Instance ().PostImage (imgBytes, message);
 
-		Util.LogEvents (Values.al_twitterEvent, null);
+			Util.LogEvents (Values.al_twitterEvent, null);
+		}
+		www.Dispose ();
 	}
 
 	public static void LogOut(){

@@ -37,6 +37,9 @@ namespace UnityEngine
 
 		public string text { get { return Encoding.UTF8.GetString(data); } }
 
+		// Nothing native is held here.
+		public void Dispose() { }
+
 		// A new texture holding the downloaded PNG (2x2 and blank if it is not one).
 		public Texture2D texture
 		{

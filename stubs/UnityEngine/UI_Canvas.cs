@@ -1,5 +1,5 @@
 // Stand-in for Unity's engine: Canvas, CanvasGroup, RenderMode and TouchScreenKeyboard (no on-screen
-// keyboard exists here, so one that is opened is never done).
+// keyboard exists here: one that is opened is done only when the host sets its text and done).
 namespace UnityEngine
 {
 	public enum RenderMode
@@ -23,12 +23,13 @@ namespace UnityEngine
 	{
 		public static bool hideInput { get; set; }
 
-		public bool done { get; private set; }
+		public string text { get; set; }
+		public bool done { get; set; }
 		public bool wasCanceled { get; private set; }
 
 		public static TouchScreenKeyboard Open(string text)
 		{
-			return new TouchScreenKeyboard();
+			return new TouchScreenKeyboard { text = text };
 		}
 	}
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using Parse;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,6 +30,29 @@ namespace Game.Tests
 			Assert.Null(Object.FindObjectOfType(typeof(ChatManager)));
 			Assert.True(GameObject.Find("chatButton").GetComponent<Button>().interactable);
 			Assert.Null(Util.closeDialogCallback);
+		}
+
+		[Fact]
+		public void TheUserCanGoBackToATabLeftForTheGlobalOne()
+		{
+			new PlayRun("chat").Do("wait 5", "press season1Tab", "wait 2", "press globalTab", "wait 2", "press season1Tab", "wait 2");
+			Assert.NotNull(GameObject.Find("season1ChatPanel"));
+			Assert.Null(GameObject.Find("globalChatPanel"));
+		}
+
+		[Fact]
+		public void WhatIsTypedOnTheTouchKeyboardIsSentOnce()
+		{
+			var run = new PlayRun("chat").Do("wait 5");
+			var chat = (ChatManager)Object.FindObjectOfType(typeof(ChatManager));
+			EngineHost.Run(() => chat.OnTextClicked());
+			var keyboard = (TouchScreenKeyboard)typeof(ChatManager).GetField("keyboard", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(chat);
+			int saved = ParseStore.All("chat").Count;
+			keyboard.text = "Typed on the keyboard";
+			keyboard.done = true;
+			run.Do("frames 5");
+			Assert.Equal(saved + 1, ParseStore.All("chat").Count);
+			Assert.Equal("Typed on the keyboard", ParseStore.All("chat").OrderBy(c => c.CreatedAt).Last().Get<string>("message"));
 		}
 
 		[Fact]
