@@ -57,7 +57,7 @@ public class ChatManager : UnityEngine.MonoBehaviour
         this.ClearPanel(this.globalChatPanel);
         this.ClearPanel(this.season1ChatPanel);
         this.ClearPanel(this.season2ChatPanel);
-        Util.AddCloseDialogToBackButton(new System.Action(this.CloseChatPanel));
+        Util.AddCloseDialogToBackButton(this.CloseChatPanel);
         base.StartCoroutine(this.InitChat(tab));
     }
 
@@ -84,7 +84,7 @@ public class ChatManager : UnityEngine.MonoBehaviour
         this.textInputField.interactable = true;
         this.textInputField.text = string.Empty;
         this.sendButton.interactable = ServerData.Instance.my_player.canUseChat;
-        if (!((UnityEngine.UI.Selectable)this.sendButton).interactable)
+        if (!this.sendButton.interactable)
         {
             this.textInputField.text = "Your chat has been disabled. Please contact our customer service";
             this.textInputField.interactable = false;
@@ -224,15 +224,15 @@ public class ChatManager : UnityEngine.MonoBehaviour
             UnityEngine.Object.Destroy(parent.GetChild(0).gameObject);
         }
 
-        UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("Prefabs/Chat/Chat Object")) as UnityEngine.GameObject;
-        ChatObject component = gameObject.GetComponent<ChatObject>();
-        gameObject.transform.SetParent(parent, false);
-        component.Init(username, avatarID, message);
+        UnityEngine.GameObject chatObj = UnityEngine.Object.Instantiate(UnityEngine.Resources.Load<UnityEngine.GameObject>("Prefabs/Chat/Chat Object")) as UnityEngine.GameObject;
+        ChatObject chatObject = chatObj.GetComponent<ChatObject>();
+        chatObj.transform.SetParent(parent, false);
+        chatObject.Init(username, avatarID, message);
     }
 
     public void SendChatMessage()
     {
-        if (!((UnityEngine.UI.InputField)this.textInputField).wasCanceled)
+        if (!this.textInputField.wasCanceled)
         {
             this.SendMessage();
         }
@@ -269,14 +269,14 @@ public class ChatManager : UnityEngine.MonoBehaviour
                             {
                                 yield return null;
                             }
-                            UnityEngine.Debug.Log((object)ServerData.Instance.globalChatHistory.Count);
+                            UnityEngine.Debug.Log(ServerData.Instance.globalChatHistory.Count);
                         }
                     }
                 }
 
-                foreach (ChatClass current in ServerData.Instance.globalChatHistory)
+                foreach (ChatClass chat in ServerData.Instance.globalChatHistory)
                 {
-                    this.CreateChatObject(this.globalChatPanel.transform, current.username, current.avatarObjectId, current.message);
+                    this.CreateChatObject(this.globalChatPanel.transform, chat.username, chat.avatarObjectId, chat.message);
                 }
             }
         }
@@ -303,14 +303,14 @@ public class ChatManager : UnityEngine.MonoBehaviour
                             {
                                 yield return null;
                             }
-                            UnityEngine.Debug.Log((object)ServerData.Instance.season1ChatHistory.Count);
+                            UnityEngine.Debug.Log(ServerData.Instance.season1ChatHistory.Count);
                         }
                     }
                 }
 
-                foreach (ChatClass current in ServerData.Instance.season1ChatHistory)
+                foreach (ChatClass chat in ServerData.Instance.season1ChatHistory)
                 {
-                    this.CreateChatObject(this.season1ChatPanel.transform, current.username, current.avatarObjectId, current.message);
+                    this.CreateChatObject(this.season1ChatPanel.transform, chat.username, chat.avatarObjectId, chat.message);
                 }
             }
         }
@@ -341,17 +341,17 @@ public class ChatManager : UnityEngine.MonoBehaviour
                     }
                 }
 
-                foreach (ChatClass current in ServerData.Instance.season2ChatHistory)
+                foreach (ChatClass chat in ServerData.Instance.season2ChatHistory)
                 {
-                    this.CreateChatObject(this.season2ChatPanel.transform, current.username, current.avatarObjectId, current.message);
+                    this.CreateChatObject(this.season2ChatPanel.transform, chat.username, chat.avatarObjectId, chat.message);
                 }
             }
         }
 
         bool canSubscribed = true;
-        foreach (string text in ServerData.Instance.my_player.chatSubscribedChannels)
+        foreach (string channel in ServerData.Instance.my_player.chatSubscribedChannels)
         {
-            if (text == this.currentChannel)
+            if (channel == this.currentChannel)
             {
                 canSubscribed = false;
             }
@@ -415,16 +415,16 @@ public class ChatManager : UnityEngine.MonoBehaviour
 
     public void Season1Tab()
     {
-        base.StartCoroutine(this.SwitchTab(1));
+        base.StartCoroutine(this.SwitchTab(this.season1Tab));
     }
 
     public void Season2Tab()
     {
-        base.StartCoroutine(this.SwitchTab(2));
+        base.StartCoroutine(this.SwitchTab(this.season2Tab));
     }
 
     public void GlobalTab()
     {
-        base.StartCoroutine(this.SwitchTab(0));
+        base.StartCoroutine(this.SwitchTab(this.globalTab));
     }
 }

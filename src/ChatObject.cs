@@ -44,13 +44,11 @@ public class ChatObject : UnityEngine.MonoBehaviour
 
         this.cardMeta.sprites[0] = null;
         UnityEngine.Texture2D currentTex = this.avatarImage.sprite.texture;
-        UnityEngine.Texture2D newTexture = null;
-        newTexture = new UnityEngine.Texture2D(currentTex.width, currentTex.height, UnityEngine.TextureFormat.RGB24, false);
+        UnityEngine.Texture2D newTexture = new UnityEngine.Texture2D(currentTex.width, currentTex.height, UnityEngine.TextureFormat.RGB24, false);
         newTexture.SetPixels(currentTex.GetPixels());
         TextureScale.Bilinear(newTexture, 92, 128);
-        UnityEngine.Texture2D processedTexture = newTexture;
-        UnityEngine.Rect r = new UnityEngine.Rect(0f, 0f, (float)processedTexture.width, (float)processedTexture.height);
-        UnityEngine.Sprite mysprite = UnityEngine.Sprite.Create(processedTexture, r, new UnityEngine.Vector2(0.5f, 0.5f), 100f);
+        UnityEngine.Rect r = new UnityEngine.Rect(0f, 0f, newTexture.width, newTexture.height);
+        UnityEngine.Sprite mysprite = UnityEngine.Sprite.Create(newTexture, r, new UnityEngine.Vector2(0.5f, 0.5f), 100f);
         this.avatarImage.sprite = mysprite;
         this.avatarSprite = mysprite;
         yield break;
