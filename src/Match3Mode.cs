@@ -2561,7 +2561,7 @@ public class Match3Mode : MonoBehaviour
         // Plays only when the matched type is this card's symbol and the card is still alive.
         if (type == attackType && !card.healthDeath)
         {
-            GameObject obj = (GameObject)Instantiate((GameObject)Resources.Load<GameObject>("Prefabs/matchEffect"));
+            GameObject obj = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/matchEffect"));
             obj.transform.position = pos;
             SymbolParticles heal = obj.GetComponent<SymbolParticles>();
             StartCoroutine(heal.Init(type, card));
